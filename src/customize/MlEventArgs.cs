@@ -1,0 +1,7 @@
+namespace NordeTec.customize
+{
+    /// <summary>
+    /// Handler for Ml events, receiving the values in MlEventArgs.
+    /// </summary>
+    public delegate void MlEventHandler(object sender, MlEventArgs e);
+}
