@@ -4,4 +4,8 @@ namespace NordeTec.customize
     /// Raised for keypad input; the key comes in a DigitEventArgs.
     /// </summary>
     public delegate void ByKeyboardEventHandler(object sender, DigitEventArgs e);
+
+    public class DigitEventArgs : System.EventArgs
+    {
+    }
 }

@@ -4,4 +4,8 @@ namespace NordeTec.customize
     /// Handler for discount events, receiving the values in DiscountEventArgs.
     /// </summary>
     public delegate void DiscountEventHandler(object sender, DiscountEventArgs e);
+
+    public class DiscountEventArgs : System.EventArgs
+    {
+    }
 }

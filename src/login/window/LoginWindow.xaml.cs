@@ -586,7 +586,7 @@ namespace NordeTec.login.window {
         SystemParam.Set("employee_id", employee.Id);
         SystemParam.Set("employee_code", employeeCode);
         TenantInfoCache.Employee = EmployeeService.SelectById(employee.Id);
-        GotoHomePage(result.SysTime);
+        GotoHomePage(result.SysTime ?? TimeInterval.GetInstance().CurrentTime().ToString("yyyy-MM-dd HH:mm:ss"));
       } finally {
         LoadingWindow.Current.Hide();
       }
@@ -1071,6 +1071,11 @@ namespace NordeTec.login.window {
 
     private void EmployeeLoginHelp_Click(object sender, RoutedEventArgs e) {
       new MessageWindow("首次登录 密码为您的手机号\r\n请登录后至后台修改", false, false, this).ShowDialog();
+    }
+
+    private void RegisterButton_OnClick(object sender, RoutedEventArgs e) {
+      new RegisterWindow(this).Show();
+      Hide();
     }
 
     private void LicenseButton_OnClick(object sender, RoutedEventArgs e) {

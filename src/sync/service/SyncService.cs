@@ -20,7 +20,6 @@ using NordeTec.common.cache;
 using NordeTec.common.utils;
 using NordeTec.pending.service;
 using NordeTec.common.interval;
-using NordeTec.features.zlrzs.window;
 using NordeTec.login.window;
 using NordeTec.sz.model;
 using NordeTec.noticeorder.model;

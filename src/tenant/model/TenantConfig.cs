@@ -32,5 +32,21 @@ namespace NordeTec.tenant.model
         {
             return Get("ALLOW_EMPLOYEE_LOGIN") == "1";
         }
+
+        /// <summary>
+        /// 进货批次排序：ASC 或 DESC
+        /// </summary>
+        public static string GetBatchSort()
+        {
+            return Get("BATCH_SORT");
+        }
+
+        /// <summary>
+        /// 称重单位：PRODUCT_WEIGHT_UNIT 为 "1" 时是 斤，否则是 公斤
+        /// </summary>
+        public static string GetProductWeightUnit()
+        {
+            return Get("PRODUCT_WEIGHT_UNIT") == "1" ? "斤" : "公斤";
+        }
     }
 }

@@ -1,0 +1,23 @@
+using NordeTec.product.model;
+
+namespace NordeTec.inventory.model
+{
+    /// <summary>
+    /// 盘点商品
+    /// </summary>
+    public class InventoryProduct : Product
+    {
+        /// <summary>
+        /// 盘点前库存：称重上架为库存重量，否则为库存件数
+        /// </summary>
+        public decimal? BeforeCount
+        {
+            get { return SupplyMode == 1 ? InventoryWeight : InventoryCount; }
+        }
+
+        /// <summary>
+        /// 盘点后数量
+        /// </summary>
+        public decimal? AfterCount { get; set; }
+    }
+}

@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+
+namespace NordeTec.result
+{
+    /// <summary>
+    /// 后台接口的统一返回：Code 为 "1" 表示成功
+    /// </summary>
+    public class Result<T>
+    {
+        public string Code { get; set; }
+
+        public string Message { get; set; }
+
+        public T Data { get; set; }
+
+        /// <summary>
+        /// 服务器时间 yyyy-MM-dd HH:mm:ss
+        /// </summary>
+        public string SysTime { get; set; }
+
+        public Dictionary<string, object> Others { get; set; }
+    }
+}
