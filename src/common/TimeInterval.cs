@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Timers;
 using NordeTec.login.window;
 
@@ -11,7 +12,9 @@ namespace NordeTec.common
     {
         private static readonly TimeInterval Instance = new TimeInterval();
 
-        private readonly Timer _timer = new Timer(1000) { AutoReset = true };
+        private readonly System.Timers.Timer _timer = new System.Timers.Timer(1000) { AutoReset = true };
+
+        private int _ticking;
 
         private TimeInterval()
         {
@@ -45,7 +48,8 @@ namespace NordeTec.common
 
         private void OnTick(object sender, ElapsedEventArgs e)
         {
-            _timer.Stop();
+            // 上一次还没执行完 (如推送重连较慢) 时跳过本次
+            if (Interlocked.Exchange(ref _ticking, 1) == 1) return;
             try
             {
                 if (ClearUtils.IsLoginWindowOn)
@@ -56,7 +60,7 @@ namespace NordeTec.common
             }
             finally
             {
-                _timer.Start();
+                _ticking = 0;
             }
         }
     }
