@@ -48,7 +48,7 @@ namespace NordeTec.sale.window
                 ClearUtils.StopAll();
                 var loginWindow = new LoginWindow();
                 loginWindow.Show();
-                DoClose();
+                Close();
                 new MessageWindow("账户已清空  请重新登录！", false, false, loginWindow).ShowDialog(true, true);
             });
         }
@@ -62,14 +62,8 @@ namespace NordeTec.sale.window
             {
                 SyncService.CloseInterval();
                 ByHttpClient.RemoveToken();
-                DoClose();
+                Close();
             });
-        }
-
-        private void DoClose()
-        {
-            Current = null;
-            Close();
         }
     }
 }
