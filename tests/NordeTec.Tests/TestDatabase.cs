@@ -18,14 +18,21 @@ namespace NordeTec.Tests
 
         public static void Fresh()
         {
-            // Init writes its version row on a background task; wait for it so that it cannot
-            // land in the next test's file.
+            // Init and DropAllData write the version row on a background task; the previous test's
+            // write must land before its file is deleted, or it would open the path again as an
+            // empty file, and this test's write must land before the test runs.
+            if (File.Exists(Path)) WaitForVersionRow();
             File.Delete(Path);
             ParamCacheUtils.Clear();
             TenantInfoCache.TenantInfo = null;
             TenantInfoCache.Employee = null;
             SqliteHelper.Instance.Init();
-            for (var i = 0; i < 100 && SqliteHelper.Instance.ExecuteScalar("select value from t_system_param where key = 'inner_version'") == null; i++)
+            WaitForVersionRow();
+        }
+
+        private static void WaitForVersionRow()
+        {
+            for (var i = 0; i < 250 && SqliteHelper.Instance.ExecuteScalar("select value from t_system_param where key = 'inner_version'") == null; i++)
             {
                 Thread.Sleep(20);
             }
