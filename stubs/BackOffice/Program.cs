@@ -4,11 +4,13 @@
 // others, statistics, total}. Data live in memory, seeded from seed.json beside the program; it
 // listens where appsettings.json's "Urls" says (http://127.0.0.1:5080). Captcha codes are printed
 // to the console instead of being texted. Its own helper paths are under /stub: the phone's scan
-// of a login QR code (POST /stub/qrcode/scan) and a plain reset-password page.
+// of a login QR code (POST /stub/qrcode/scan) and a plain reset-password page. The documents of
+// each area (sales, supplier documents, ...) are answered from files of their own beside this one.
 using System.Security.Cryptography;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using static Api;
 
 var builder = WebApplication.CreateBuilder(args);
 builder.Services.ConfigureHttpJsonOptions(o => o.SerializerOptions.Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping);
@@ -265,31 +267,13 @@ app.MapPost("/api/tenant/shifts", (HttpRequest req, List<JsonObject> shifts) =>
     }
 });
 
+// ---- documents: each area's paths stand in a file of their own ----
+
 app.MapFallback((HttpRequest req) => Fail("404", $"后台替身没有这个接口：{req.Method} {req.Path}"));
 
 app.Run();
 
 // ---- helpers ----
-static string Now() => DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-
-static IResult Reply(string code, string message, object? data) => Results.Json(new
-{
-    code, message, data, sysTime = Now(), others = (object?)null, statistics = (object?)null, total = 0,
-});
-
-static IResult Ok(object? data, string message = "操作成功") => Reply("1", message, data);
-
-static IResult Fail(string code, string message) => Reply(code, message, null);
-
-static IResult SessionTimeout() => Fail("login.000000", "会话失效  请重新登录！");
-
-static bool Same(string? a, string? b) => a != null && b != null && string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
-
-static string? Str(JsonNode? n) => Store.Str(n);
-
-static JsonObject Pairs(Dictionary<string, Stamped> map, long since) =>
-    new(map.Where(p => p.Value.Stamp >= since).Select(p => KeyValuePair.Create(p.Key, (JsonNode?)p.Value.Value)));
-
 IResult TenantLogin(Shop shop, string? device, HttpResponse res)
 {
     var admin = shop.Employee("0000");
@@ -301,6 +285,38 @@ static object LoginData(Shop shop, string? device, Item? emp) => new
 {
     openId = shop.OpenId, deviceCode = shop.DeviceCode(device), loginTime = Now(), permission = Str(emp?.Data["permission"]) ?? "",
 };
+
+/// <summary>The reply shapes and small helpers every handler uses (the area files too).</summary>
+static class Api
+{
+    public static string Now() => DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+
+    public static IResult Reply(string code, string message, object? data, object? others = null, object? statistics = null, long total = 0) =>
+        Results.Json(new { code, message, data, sysTime = Now(), others, statistics, total });
+
+    public static IResult Ok(object? data, string message = "操作成功", object? others = null, object? statistics = null, long total = 0) =>
+        Reply("1", message, data, others, statistics, total);
+
+    public static IResult Fail(string code, string message) => Reply(code, message, null);
+
+    public static IResult SessionTimeout() => Fail("login.000000", "会话失效  请重新登录！");
+
+    public static bool Same(string? a, string? b) => a != null && b != null && string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
+
+    public static string? Str(JsonNode? n) => Store.Str(n);
+
+    /// <summary>One page of rows (pageIndex counts from 1) and the count of all of them.</summary>
+    public static (JsonArray Rows, long Total) Page(IEnumerable<JsonObject> rows, long? pageIndex, long? pageSize)
+    {
+        var all = rows.ToList();
+        var size = pageSize is > 0 ? (int)pageSize : 15;
+        var skip = (int)Math.Max(0, (pageIndex ?? 1) - 1) * size;
+        return (new JsonArray(all.Skip(skip).Take(size).Select(r => (JsonNode)r.DeepClone()).ToArray()), all.Count);
+    }
+
+    public static JsonObject Pairs(Dictionary<string, Stamped> map, long since) =>
+        new(map.Where(p => p.Value.Stamp >= since).Select(p => KeyValuePair.Create(p.Key, (JsonNode?)p.Value.Value)));
+}
 
 record Auth(string? Username, string? Password, string? EmployeeCode, string? EmployeePassword,
     string? Device, string? CaptchaId, string? Captcha, string? MobilePhone);
@@ -343,6 +359,9 @@ class Shop
     public Dictionary<string, string> Devices = new();
     public Dictionary<string, JsonObject> Shifts = new();
     public object? Extra; // what registration sent beyond the shop's fields
+    public Dictionary<string, List<JsonObject>> Docs = new(); // documents by kind (sales, supply-balances, ...)
+
+    public List<JsonObject> Doc(string kind) => Docs.TryGetValue(kind, out var list) ? list : Docs[kind] = new List<JsonObject>();
 
     public long TenantId => (long)Info["tenantId"]!;
     public string Username => (string)Info["username"]!;
@@ -396,6 +415,8 @@ class Store
             foreach (var key in ListKeys)
                 foreach (var item in s[key]?.AsArray() ?? new JsonArray())
                     shop.Lists[key].Add(NewItem((JsonObject)item!.DeepClone()));
+            foreach (var (kind, docs) in s["docs"]?.AsObject() ?? new JsonObject())
+                shop.Doc(kind).AddRange(docs!.AsArray().Select(d => (JsonObject)d!.DeepClone()));
             var admin = shop.Employee("0000");
             if (admin != null) admin.Data["password"] = shop.Password ?? "";
         }
