@@ -16,5 +16,13 @@ namespace NordeTec.print.model
         {
             ParamCacheUtils.Set(key, value, ParamCacheUtils.PrintConfigTable);
         }
+
+        /// <summary>
+        /// 功能打印开关 ("1" 打印，"0" 或未设置不打印)
+        /// </summary>
+        public static bool IsPrintFunc(string key)
+        {
+            return Get(key) == "1";
+        }
     }
 }
