@@ -8,20 +8,16 @@ using System.Windows.Input;
 using log4net;
 using NordeTec.common;
 using NordeTec.common.cache;
-using NordeTec.common.util;
 using NordeTec.common.utils;
 using NordeTec.employee.model;
 using NordeTec.employee.service;
 using NordeTec.login.model;
-using NordeTec.main.model;
 using NordeTec.main.window;
 using NordeTec.result;
 using NordeTec.sale.window;
 using NordeTec.shift.model;
 using NordeTec.shift.service;
 using NordeTec.system.model;
-using NordeTec.system.service;
-using MyLoadingLib;
 using Newtonsoft.Json;
 using File = System.IO.File;
 
@@ -119,7 +115,6 @@ namespace NordeTec.confirm.window
                 }
 
                 var epShift = ShiftService.MakeShift();
-                SystemParam.Set("login_time", "");
                 var employee = (Employee)EmployeeComboBox.SelectedItem;
                 var emplCode = (string)EmployeeComboBox.SelectedValue;
                 string tenantPassword;
@@ -193,6 +188,13 @@ namespace NordeTec.confirm.window
                 else if (result.Code == "RequestTimeout")
                 {
                     ByHttpClient.HandleErrorMessage(result, this, false);
+                    // 离线时和登录窗口一样核对本地密码
+                    if (employee.Password != employeePassword)
+                    {
+                        PasswordBox1.Password = "";
+                        PasswordBox1.Focus();
+                        return;
+                    }
                 }
                 else if (result.Code == "login.000003")
                 {

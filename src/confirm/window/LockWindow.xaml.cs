@@ -11,7 +11,6 @@ using NordeTec.employee.model;
 using NordeTec.main.window;
 using NordeTec.result;
 using NordeTec.system.model;
-using MessageBox = NordeTec.common.utils.MessageBox;
 
 namespace NordeTec.confirm.window
 {
@@ -38,9 +37,9 @@ namespace NordeTec.confirm.window
             PasswordTextBox.Focus();
             PasswordTextBlock.Text = NordeTec.common.cache.TenantInfoCache.Employee.EmployeeName + @":";
 
-            if (NordeTec.common.cache.TenantInfoCache.TenantInfo.Username == "demo_account")
+            if (NordeTec.common.cache.TenantInfoCache.TenantInfo.Username == "demo123456")
             {
-                PasswordTextBox.Password = "DEMO_PASSWORD";
+                PasswordTextBox.Password = "123456";
                 PasswordTextBox.IsEnabled = false;
             }
         }
@@ -117,7 +116,7 @@ namespace NordeTec.confirm.window
 
         private void LeftButton_Click(object sender, RoutedEventArgs e)
         {
-            if (NordeTec.common.cache.TenantInfoCache.TenantInfo.Username == "demo_account")
+            if (NordeTec.common.cache.TenantInfoCache.TenantInfo.Username == "demo123456")
             {
                 return;
             }

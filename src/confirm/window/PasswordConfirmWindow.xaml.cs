@@ -13,7 +13,6 @@ using NordeTec.employee.model;
 using NordeTec.main.window;
 using NordeTec.result;
 using NordeTec.system.model;
-using MessageBox = NordeTec.common.utils.MessageBox;
 
 namespace NordeTec.confirm.window
 {
@@ -39,9 +38,9 @@ namespace NordeTec.confirm.window
             Height = baseFont * 11.5;
             PasswordTextBox.Focus();
 
-            if (NordeTec.common.cache.TenantInfoCache.TenantInfo.Username == "demo_account")
+            if (NordeTec.common.cache.TenantInfoCache.TenantInfo.Username == "demo123456")
             {
-                PasswordTextBox.Password = "DEMO_PASSWORD";
+                PasswordTextBox.Password = "123456";
                 PasswordTextBox.IsEnabled = false;
             }
         }

@@ -2,8 +2,11 @@ using System.Windows;
 using NordeTec.common;
 using NordeTec.common.cache;
 using NordeTec.confirm.window;
+using NordeTec.employee.service;
 using NordeTec.login.window;
 using NordeTec.sync.service;
+using NordeTec.system.model;
+using NordeTec.tenant.model;
 
 namespace NordeTec.sale.window
 {
@@ -64,6 +67,34 @@ namespace NordeTec.sale.window
                 ByHttpClient.RemoveToken();
                 Close();
             });
+        }
+
+        /// <summary>
+        /// 锁屏：输入当前营业员密码解锁
+        /// </summary>
+        private void Lock_Click(object sender, RoutedEventArgs e)
+        {
+            new LockWindow(this).ShowDialog();
+        }
+
+        /// <summary>
+        /// 交班：切换营业员 (可选员工同登录窗口)
+        /// </summary>
+        private void ResetEmployee_Click(object sender, RoutedEventArgs e)
+        {
+            var list = EmployeeService.SelectAllEmployee();
+            var employees = TenantConfig.AllowEmployeeLogin() ? list : list.FindAll(employee => employee.EmployeeCode == "0000");
+            new EmployeeResetWindow(this, SystemParam.Get("employee_code"), employees).ShowDialog();
+        }
+
+        /// <summary>
+        /// 退出：确认密码后关闭程序
+        /// </summary>
+        private void Exit_Click(object sender, RoutedEventArgs e)
+        {
+            var passwordConfirmWindow = new PasswordConfirmWindow(this, "退出确认");
+            passwordConfirmWindow.ConfirmButtonClick += () => Application.Current.Shutdown();
+            passwordConfirmWindow.ShowDialog();
         }
     }
 }
