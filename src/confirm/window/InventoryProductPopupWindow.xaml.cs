@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using NordeTec.common.util;
 using NordeTec.confirm.window;
 using NordeTec.inventory.model;
-using NordeTec.main.model;
 using NordeTec.main.window;
 
 namespace NordeTec.confirm.window

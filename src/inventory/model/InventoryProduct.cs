@@ -7,6 +7,8 @@ namespace NordeTec.inventory.model
     /// </summary>
     public class InventoryProduct : Product
     {
+        private decimal? _afterCount;
+
         /// <summary>
         /// 盘点前库存：称重上架为库存重量，否则为库存件数
         /// </summary>
@@ -18,6 +20,15 @@ namespace NordeTec.inventory.model
         /// <summary>
         /// 盘点后数量
         /// </summary>
-        public decimal? AfterCount { get; set; }
+        public decimal? AfterCount
+        {
+            get { return _afterCount; }
+            set
+            {
+                // 盘点商品块显示并标记盘点数量
+                _afterCount = value;
+                OnPropertyChanged("AfterCount");
+            }
+        }
     }
 }

@@ -65,5 +65,14 @@ namespace NordeTec.sale.window
                 Close();
             });
         }
+
+        /// <summary>
+        /// 盘点
+        /// </summary>
+        private void Inventory_Click(object sender, RoutedEventArgs e)
+        {
+            if (!common.byenum.PermissionEnum.Check(common.byenum.PermissionEnum.InventoryCheck, this)) return;
+            new inventory.window.InventoryWindow(this).ShowDialog();
+        }
     }
 }

@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.Data.SQLite;
 using NordeTec.common;
+using NordeTec.supply.model;
 
 namespace NordeTec.supply.service
 {
@@ -17,6 +19,14 @@ namespace NordeTec.supply.service
                 return 0;
             string sql = "DELETE FROM t_supplier WHERE id = @id";
             return SqliteHelper.Instance.ExecuteNonQuery(sql, new SQLiteParameter("@id", id));
+        }
+
+        /// <summary>
+        /// 查询所有启用的供应商
+        /// </summary>
+        public static List<Supplier> SelectAll()
+        {
+            return SqliteHelper.Instance.Query<Supplier>("select * from t_supplier where enable_flag = 1 order by px asc");
         }
     }
 }
