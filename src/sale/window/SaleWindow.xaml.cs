@@ -96,5 +96,14 @@ namespace NordeTec.sale.window
             passwordConfirmWindow.ConfirmButtonClick += () => Application.Current.Shutdown();
             passwordConfirmWindow.ShowDialog();
         }
+
+        /// <summary>
+        /// 盘点
+        /// </summary>
+        private void Inventory_Click(object sender, RoutedEventArgs e)
+        {
+            if (!common.byenum.PermissionEnum.Check(common.byenum.PermissionEnum.InventoryCheck, this)) return;
+            new inventory.window.InventoryWindow(this).ShowDialog();
+        }
     }
 }
