@@ -37,9 +37,9 @@ namespace NordeTec.confirm.window
             PasswordTextBox.Focus();
             PasswordTextBlock.Text = NordeTec.common.cache.TenantInfoCache.Employee.EmployeeName + @":";
 
-            if (NordeTec.common.cache.TenantInfoCache.TenantInfo.Username == "demo123456")
+            if (NordeTec.common.cache.TenantInfoCache.TenantInfo.Username == "demo_account")
             {
-                PasswordTextBox.Password = "123456";
+                PasswordTextBox.Password = "DEMO_PASSWORD";
                 PasswordTextBox.IsEnabled = false;
             }
         }
@@ -116,7 +116,7 @@ namespace NordeTec.confirm.window
 
         private void LeftButton_Click(object sender, RoutedEventArgs e)
         {
-            if (NordeTec.common.cache.TenantInfoCache.TenantInfo.Username == "demo123456")
+            if (NordeTec.common.cache.TenantInfoCache.TenantInfo.Username == "demo_account")
             {
                 return;
             }

@@ -38,9 +38,9 @@ namespace NordeTec.confirm.window
             Height = baseFont * 11.5;
             PasswordTextBox.Focus();
 
-            if (NordeTec.common.cache.TenantInfoCache.TenantInfo.Username == "demo123456")
+            if (NordeTec.common.cache.TenantInfoCache.TenantInfo.Username == "demo_account")
             {
-                PasswordTextBox.Password = "123456";
+                PasswordTextBox.Password = "DEMO_PASSWORD";
                 PasswordTextBox.IsEnabled = false;
             }
         }
