@@ -171,6 +171,17 @@ namespace NordeTec.common.byenum
         }
 
         /// <summary>
+        /// Title printed on this kind's documents.
+        /// </summary>
+        public string PrintName
+        {
+            get
+            {
+                return _printName;
+            }
+        }
+
+        /// <summary>
         /// These initialisers read only const codes and names, so their textual order does not
         /// matter. The last argument is the print name. It equals the name for every kind except
         /// HYXDJS, HYXDJSFJ, GSXDJS and GSXDJSFJ, which print the same text as the plain settlement

@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Linq;
+
 namespace NordeTec.common.byenum
 {
     /// <summary>
@@ -111,6 +114,21 @@ namespace NordeTec.common.byenum
                 default:
                     return null;
             }
+        }
+
+        /// <summary>
+        /// Display name of a document's pay modes: the one mode's name, PAY_MODE_ZH when several
+        /// modes besides YH were used, YH's name when it is the only one. Unknown codes are skipped;
+        /// null when none is known.
+        /// </summary>
+        public static string NameOf(IEnumerable<string> codes)
+        {
+            if (codes == null) return null;
+            List<PayModeEnum> payModes = codes.Select(FromCode).Where(p => p != null).Distinct().ToList();
+            List<PayModeEnum> withoutYh = payModes.Where(p => p != YH).ToList();
+            if (withoutYh.Count > 1) return PAY_MODE_ZH;
+            if (withoutYh.Count == 1) return withoutYh[0].Name;
+            return payModes.Count > 0 ? payModes[0].Name : null;
         }
     }
 }

@@ -1268,7 +1268,7 @@ namespace NordeTec.print.utils
 
         public static String MakeTenantInfoWide(String template, double width)
         {
-            return template.Replace("#{TenantAddress}", common.cache.TenantInfoCache.TenantInfo.Address).Replace("#{TenantPhone}", common.cache.TenantInfoCache.TenantInfo.TelPhone);
+            return template.Replace("#{TenantAddress}", XmlText(common.cache.TenantInfoCache.TenantInfo.Address)).Replace("#{TenantPhone}", XmlText(common.cache.TenantInfoCache.TenantInfo.TelPhone));
         }
 
         /// <summary>
@@ -1456,7 +1456,7 @@ namespace NordeTec.print.utils
         /// <returns></returns>
         public static String MakeSzTitle(String template, sz.model.SupplierSz szOrder, bool isDirectly)
         {
-            template = template.Replace("#{EmployeeInfo}", "职员:" + szOrder.EmployeeName).Replace("#{SupplyBatchCode}", "批次:" + szOrder.SupplyBatchCode + "  车号:" + szOrder.CarNo).Replace("#{SupplierNameWithCode}", "货主:" + szOrder.SupplierName).Replace("#{CreatedTime}", "录入:" + szOrder.RecordedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss")).Replace("#{OrderCode}", "单号:" + szOrder.SzCode).Replace("#{PrintTime}", "打印:" + PrintUtils.MakePrintTime(isDirectly, szOrder.RecordedTime.GetValueOrDefault(), PrintUtils.IsZf(szOrder.DocumentType), szOrder.RejectedTime.GetValueOrDefault()));
+            template = template.Replace("#{EmployeeInfo}", "职员:" + XmlText(szOrder.EmployeeName)).Replace("#{SupplyBatchCode}", "批次:" + XmlText(szOrder.SupplyBatchCode) + "  车号:" + XmlText(szOrder.CarNo)).Replace("#{SupplierNameWithCode}", "货主:" + XmlText(szOrder.SupplierName)).Replace("#{CreatedTime}", "录入:" + szOrder.RecordedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss")).Replace("#{OrderCode}", "单号:" + XmlText(szOrder.SzCode)).Replace("#{PrintTime}", "打印:" + PrintUtils.MakePrintTime(isDirectly, szOrder.RecordedTime.GetValueOrDefault(), PrintUtils.IsZf(szOrder.DocumentType), szOrder.RejectedTime.GetValueOrDefault()));
             return template;
         }
 
@@ -1474,7 +1474,7 @@ namespace NordeTec.print.utils
                                     <Paragraph TextAlignment='Center'>支出名称</Paragraph>
                                 </TableCell>
                                 <TableCell Style='{StaticResource BorderedCell}' ColumnSpan='2'>
-                                    <Paragraph TextAlignment='Center'>" + szOrder.SzTypeName + @"</Paragraph>
+                                    <Paragraph TextAlignment='Center'>" + XmlText(szOrder.SzTypeName) + @"</Paragraph>
                                 </TableCell>
                             </TableRow>
 <TableRow>
@@ -1496,16 +1496,16 @@ namespace NordeTec.print.utils
                                     <Paragraph TextAlignment='Center'>支付方式</Paragraph>
                                 </TableCell>
                                 <TableCell Style='{StaticResource BorderedCell}' ColumnSpan='2'>
-                                    <Paragraph TextAlignment='Center'>" + szOrder.ZFFS + @"</Paragraph>
+                                    <Paragraph TextAlignment='Center'>" + XmlText(szOrder.ZFFS) + @"</Paragraph>
                                 </TableCell>
                             </TableRow>
 ";
             template = template.Replace("#{SzRow}", szRow);
 
-            String rDescription = szOrder.Description;
+            String rDescription = XmlText(szOrder.Description);
             if (szOrder.IsBd)
             {
-                rDescription = "(补:" + szOrder.CreatedTime.GetValueOrDefault().ToString("MM-dd") + ")" + szOrder.Description;
+                rDescription = "(补:" + szOrder.CreatedTime.GetValueOrDefault().ToString("MM-dd") + ")" + XmlText(szOrder.Description);
             }
             return MakeBzWide(template, rDescription, PrintUtils.IsZf(szOrder.DocumentType) ? PrintUtils.MakeZfBz(szOrder.RejectedEmployeeName, szOrder.RejectedTime.GetValueOrDefault(), szOrder.RejectedDescription) : null);
         }
@@ -1898,17 +1898,17 @@ namespace NordeTec.print.utils
                 String tenantInfoRow = "<Paragraph BorderBrush='#666' BorderThickness='0 1 0 0' Margin='0 5 0 0' Padding='0 5 0 0' TextAlignment='Left'>";
                 if (mobilePhoneItem)
                 {
-                    tenantInfoRow += "手机:" + tenantInfo.MobilePhone + "<LineBreak/>";
+                    tenantInfoRow += "手机:" + XmlText(tenantInfo.MobilePhone) + "<LineBreak/>";
                 }
 
                 if (telPhoneItem)
                 {
-                    tenantInfoRow += "电话:" + tenantInfo.TelPhone + "<LineBreak/>";
+                    tenantInfoRow += "电话:" + XmlText(tenantInfo.TelPhone) + "<LineBreak/>";
                 }
 
                 if (addressItem)
                 {
-                    tenantInfoRow += "地址:" + tenantInfo.Address;
+                    tenantInfoRow += "地址:" + XmlText(tenantInfo.Address);
                 }
                 tenantInfoRow += "</Paragraph>";
 
@@ -1955,7 +1955,7 @@ namespace NordeTec.print.utils
         </TableRowGroup>
     </Table>
 ";
-            tenantInfoRow = tenantInfoRow.Replace("#{TenantAddress}", tenantInfo.Address).Replace("#{TenantPhone}", tenantInfo.TelPhone);
+            tenantInfoRow = tenantInfoRow.Replace("#{TenantAddress}", XmlText(tenantInfo.Address)).Replace("#{TenantPhone}", XmlText(tenantInfo.TelPhone));
             return template.Replace("#{TenantInfoRow}", tenantInfoRow);
         }
 
@@ -1988,7 +1988,7 @@ namespace NordeTec.print.utils
                 if (mobilePhoneItem)
                 {
                     mobilePhone = true;
-                    tenantInfoRow.Append("手机:").Append(tenantInfo.MobilePhone);
+                    tenantInfoRow.Append("手机:").Append(XmlText(tenantInfo.MobilePhone));
                     docHeight = docHeight + (TableRowHeight - 2);
                 }
 
@@ -1999,7 +1999,7 @@ namespace NordeTec.print.utils
                         tenantInfoRow.Append("<LineBreak/>");
                     }
                     telPhone = true;
-                    tenantInfoRow.Append("电话:").Append(tenantInfo.TelPhone);
+                    tenantInfoRow.Append("电话:").Append(XmlText(tenantInfo.TelPhone));
                     docHeight = docHeight + (TableRowHeight - 2);
                 }
 
@@ -2009,7 +2009,7 @@ namespace NordeTec.print.utils
                     {
                         tenantInfoRow.Append("<LineBreak/>");
                     }
-                    tenantInfoRow.Append("地址:").Append(tenantInfo.Address);
+                    tenantInfoRow.Append("地址:").Append(XmlText(tenantInfo.Address));
                     docHeight = docHeight + (TableRowHeight - 2);
                 }
 
@@ -2260,7 +2260,7 @@ namespace NordeTec.print.utils
         public static String MakeHsProduct(supply.model.SupplyBalanceProduct supplyBalanceProduct)
         {
             String productStr = "商品:" +
-            supplyBalanceProduct.ProductName + "<LineBreak/>上架:" +
+            XmlText(supplyBalanceProduct.ProductName) + "<LineBreak/>上架:" +
             supplyBalanceProduct.SupplyCountOrWeight +
             supplyBalanceProduct.Unit + " 销差:" +
             supplyBalanceProduct.Gap + supplyBalanceProduct.Unit;
@@ -2381,7 +2381,7 @@ namespace NordeTec.print.utils
         public static String MakeXjProduct(supply.model.SupplyBalanceProduct supplyBalanceProduct)
         {
             String productStr = "商品:" +
-            supplyBalanceProduct.ProductName + "<LineBreak/>上架:" +
+            XmlText(supplyBalanceProduct.ProductName) + "<LineBreak/>上架:" +
             supplyBalanceProduct.SupplyCountOrWeight +
             supplyBalanceProduct.Unit + " 销差:" +
             supplyBalanceProduct.Gap + supplyBalanceProduct.Unit;

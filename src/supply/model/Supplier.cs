@@ -49,5 +49,10 @@ namespace NordeTec.supply.model
         /// 1 表示服务端已删除
         /// </summary>
         public byte? DelFlag { get; set; }
+
+        /// <summary>
+        /// 对账时段内的货款 (对账单用，不保存在本地)
+        /// </summary>
+        public decimal? TimeAccountBalance { get; set; }
     }
 }

@@ -1,7 +1,6 @@
 using NordeTec.common.annotation;
 using NordeTec.common.utils;
 using NordeTec.sale.model;
-using NordeTec.sale.model.simple;
 using NordeTec.tenant.model;
 using System.Collections.Generic;
 
