@@ -48,5 +48,37 @@ namespace NordeTec.tenant.model
         {
             return Get("PRODUCT_WEIGHT_UNIT") == "1" ? "斤" : "公斤";
         }
+
+        /// <summary>
+        /// 称重单位编码："1" 为 斤
+        /// </summary>
+        public static string GetProductWeightUnitCode()
+        {
+            return Get("PRODUCT_WEIGHT_UNIT");
+        }
+
+        /// <summary>
+        /// 销售时是否允许自由改价 (否则售价不能高于商品售价)
+        /// </summary>
+        public static bool AllowSaleFreePrice()
+        {
+            return Get("ALLOW_SALE_FREE_PRICE") == "1";
+        }
+
+        /// <summary>
+        /// 是否允许货主抹零 (预优惠)
+        /// </summary>
+        public static bool AllowSupplyPreYh()
+        {
+            return Get("ALLOW_PRE_YH") == "1";
+        }
+
+        /// <summary>
+        /// 库存不足时是否提示
+        /// </summary>
+        public static bool IsNegativePrompt()
+        {
+            return Get("NEGATIVE_PROMPT") == "1";
+        }
     }
 }
