@@ -69,5 +69,10 @@ namespace NordeTec.sale.model
         {
             get { return PayList == null ? null : PayModeEnum.NameOf(PayList.Select(p => p.PayMode)); }
         }
+
+        /// <summary>
+        /// 补单：1
+        /// </summary>
+        public byte? Bd { get; set; }
     }
 }

@@ -173,6 +173,38 @@ namespace NordeTec.sale.model
             Clear();
         }
 
+        //收银的销售单：退货模式为退货单，补单模式标记补单，时间为所选日期
+        public Sale MakeSale(DateTime now)
+        {
+            return new Sale
+            {
+                DocumentType = IsBackSaleMode ? DocumentTypeEnum.XT.Code : DocumentTypeEnum.XS.Code,
+                SaleMoney = TotalMoney,
+                PreYhMoney = YhMoney,
+                Bd = IsBd ? (byte?)1 : null,
+                CreatedTime = IsBd && BdTime != null ? BdTime.Value.Date + now.TimeOfDay : (DateTime?)null,
+                ProductList = CartProducts.Select(c => new SaleProduct
+                {
+                    ProductId = c.Product.Id,
+                    ProductName = c.Product.ProductName,
+                    ProductCode = c.Product.ProductCode,
+                    ProductSpec = c.Product.ProductSpec,
+                    ProductPackageName = c.Product.ProductPackageName,
+                    SupplierId = c.Product.SupplierId,
+                    SupplierName = c.Product.SupplierName,
+                    SupplyBatchId = c.Product.SupplyBatchId,
+                    SupplyBatchCode = c.Product.SupplyBatchCode,
+                    SupplyMode = c.Product.SupplyMode,
+                    SaleMode = c.Product.SaleMode,
+                    ProductCount = c.Count,
+                    ProductWeight = c.Weight,
+                    ProductPrice = c.Price,
+                    SaleMoney = c.TotalMoney,
+                    PreYhMoney = c.YhMoney
+                }).ToList()
+            };
+        }
+
         //重置合计
         private void ResetTotalMoney()
         {

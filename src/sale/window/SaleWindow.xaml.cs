@@ -305,6 +305,31 @@ namespace NordeTec.sale.window
             new MessageWindow("挂单成功！", false, false, this, MessageType.Success).ShowDialog();
         }
 
+        /// <summary>
+        /// 收银：购物车生成销售单 (退货模式为退货单)，打开收银窗口
+        /// </summary>
+        private void Cashier_Click(object sender, RoutedEventArgs e)
+        {
+            if (_saleWindowModel.CartProducts.Count == 0)
+            {
+                new MessageWindow("请先选择商品！", false, false, this).ShowDialog();
+                return;
+            }
+            if (!PermissionEnum.Check(PermissionEnum.Sale, this)) return;
+            if (_saleWindowModel.IsBd && _saleWindowModel.BdTime == null)
+            {
+                new MessageWindow("请选择补单日期！", false, false, this).ShowDialog();
+                return;
+            }
+            // 散客 (0000) 收银时不带客户
+            var vip = VipComboBox.SelectedItem as Vip;
+            if (vip != null && vip.VipCode == "0000")
+            {
+                vip = null;
+            }
+            new SaleCashierWindow(this, _saleWindowModel.MakeSale(TimeInterval.GetInstance().CurrentTime()), vip, fromPendingSale: false).ShowDialog();
+        }
+
         #endregion 收银区
 
         /// <summary>
