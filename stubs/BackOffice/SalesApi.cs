@@ -1,7 +1,8 @@
 // Selling: POST /api/tenant/sales stores a sale or a return (documentType XS or XT) as a document of
 // kind "sales", in the shape the client reads back (sale code, times, member, employee, lines with
 // their product names, pays); pays by member balance (YE) or credit (SZ) lower the member's balance
-// for a sale and raise it for a return, and the new balance is returned in others.accountBalance.
+// for a sale and raise it for a return, and the new balance is returned in others.accountBalance;
+// the owners' write-offs and the whole-order rounding are stored as a pay of mode YH (优惠).
 // PATCH /api/tenant/products/batch stores price, sale mode and enable-flag changes of products; the
 // products go out again in the next sync.
 using System.Globalization;
@@ -26,6 +27,11 @@ static class SalesApi
                 var onAccount = pays.Where(p => Str(p?["payMode"]) is "YE" or "SZ").Sum(p => Dec(p!["money"]) ?? 0);
                 if (onAccount != 0 && (vip == null || Str(vip.Data["vipCode"]) == "0000"))
                     return Fail("sale.000003", "散客不能使用充值卡或赊账！");
+
+                var preYhMoney = items.Sum(l => Dec(l?["preYhMoney"]) ?? 0);
+                var yhMoney = preYhMoney + (Dec(body["mlMoney"]) ?? 0);
+                var storedPays = (JsonArray)pays.DeepClone();
+                if (yhMoney != 0) storedPays.Add(new JsonObject { ["payMode"] = "YH", ["money"] = yhMoney });
 
                 var lines = new JsonArray();
                 foreach (var node in items)
@@ -58,18 +64,19 @@ static class SalesApi
                     ["employeeCode"] = Str(emp?.Data["employeeCode"]),
                     ["employeeName"] = Str(emp?.Data["employeeName"]),
                     ["saleMoney"] = Dec(body["saleMoney"]),
-                    ["preYhMoney"] = lines.Sum(l => Dec(l!["preYhMoney"]) ?? 0),
+                    ["preYhMoney"] = preYhMoney,
                     ["mlMoney"] = Dec(body["mlMoney"]),
                     ["realMoney"] = Dec(body["realMoney"]),
                     ["receivedMoney"] = Dec(body["orderPayMoney"]),
                     ["description"] = Str(body["description"]),
                     ["bd"] = body["bd"]?.DeepClone(),
                     ["state"] = 1,
-                    // A back-entered sale (bd 1) keeps the time the client gives; recordedTime is when it was entered.
-                    ["createdTime"] = Str(body["createdTime"]) ?? Now(),
-                    ["recordedTime"] = Now(),
+                    // The sale's own time (recordedTime) is the one the client gives for a back-entered
+                    // sale (bd 1), earlier than when it was created.
+                    ["createdTime"] = Now(),
+                    ["recordedTime"] = Str(body["createdTime"]) ?? Now(),
                     ["productList"] = lines,
-                    ["payList"] = pays.DeepClone(),
+                    ["payList"] = storedPays,
                 };
                 docs.Add(sale);
 

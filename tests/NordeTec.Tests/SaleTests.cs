@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using NordeTec.pending.service;
 using NordeTec.product.model;
@@ -114,6 +115,37 @@ namespace NordeTec.Tests
             Assert.Equal(new[] { "p1", "p2" }, lines.Select(l => l.ProductId));
             Assert.Equal((40m, 6.5m, 260m, 0.5m, 1), (lines[0].ProductWeight.Value, lines[0].ProductPrice.Value, lines[0].SaleMoney.Value, lines[0].PreYhMoney.Value, lines[0].SaleMode.Value));
             Assert.Equal((3m, 135m), (lines[1].ProductCount.Value, lines[1].SaleMoney.Value));
+        }
+
+        [Fact]
+        public void TheCashierPostsTheHeldSaleWithItsRoundingPayModeAndReceivedMoney()
+        {
+            // As PendingSaleOrderWindow hands a held sale over: lines without their amounts.
+            var sale = new Sale
+            {
+                Id = "gd1", SaleMoney = 395, PreYhMoney = 0.5m, ProductList = new List<SaleProduct>
+                {
+                    new SaleProduct { ProductId = "p1", SaleMode = 1, ProductWeight = 40, ProductPrice = 6.5m, PreYhMoney = 0.5m },
+                    new SaleProduct { ProductId = "p2", SaleMode = 2, ProductCount = 3, ProductPrice = 45, PreYhMoney = 0 }
+                }
+            };
+            var model = new SaleCashierModel(sale, new Vip { Id = "v1" });
+            model.MlMode = "MYJF";
+            Assert.Equal(("4.50", "390.00"), (model.MlMoneyAsString, model.RealMoneyAsString));
+            model.MlMode = "MJF";
+            model.PayMode = "SZ";
+
+            var post = model.MakePostSale();
+            Assert.Equal(("gd1", "XS", "v1"), (post.Id, post.DocumentType, post.VipId));
+            Assert.Equal((395m, 0.5m, 394m, 394m), (post.SaleMoney.Value, post.MlMoney.Value, post.RealMoney.Value, post.OrderPayMoney.Value));
+            Assert.Equal((260m, 259.5m, 6.5m, (decimal?)null), (post.ProductList[0].SaleMoney.Value, post.ProductList[0].RealMoney.Value, post.ProductList[0].WeightPrice.Value, post.ProductList[0].PackagePrice));
+            Assert.Equal((135m, 45m), (post.ProductList[1].SaleMoney.Value, post.ProductList[1].PackagePrice.Value));
+            var pay = Assert.Single(post.PayList);
+            Assert.Equal(("SZ", 394m), (pay.PayMode, pay.Money.Value));
+
+            model.PayMode = "XJ";
+            model.ReceivedMoneyAsString = "400";
+            Assert.Equal(("6.00", 400m), (model.ChangeMoneyAsString, model.MakePostSale().OrderPayMoney.Value));
         }
     }
 }
