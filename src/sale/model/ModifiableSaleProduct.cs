@@ -94,7 +94,7 @@ namespace NordeTec.sale.model {
                     }
                     _productCountAsString = MathCalculateUtil.ToString(decVal, "0.####");
                     if (ShowWeightInput == false) {
-                        TotalMoney = decVal * ProductPrice;
+                        TotalMoney = MathCalculateUtil.Round(decVal * ProductPrice, 2);
                     }
                     ProductCount = decVal;
                 }

@@ -17,8 +17,7 @@ namespace NordeTec.sale.model
             // The input starts with the saved pre-discount formatted to two decimals, and a
             // missing value shows as 0.00.
             _yhForInput = MathCalculateUtil.RoundAsStringWithDecimalExactly(saleProduct.PreYhMoney.GetValueOrDefault(),2);
-            // MaxYh is taken from the line's real money, but the input setter caps at 9999.99
-            // instead.
+            // MaxYh is taken from the line's real money; the input setter caps at it.
             MaxYh = this.SaleProduct.RealMoney.GetValueOrDefault();
         }
 
@@ -31,10 +30,10 @@ namespace NordeTec.sale.model
                 if (!string.IsNullOrWhiteSpace(value))
                 {
                     count = System.Convert.ToDecimal(value);
-                    if (count > (decimal)9999.99)
+                    if (count > MaxYh)
                     {
                         // Only the text is capped; the parsed value is not stored anywhere.
-                        value = "9999.99";
+                        value = MathCalculateUtil.RoundAsStringWithDecimalExactly(MaxYh, 2);
                     }
                 }
                 _yhForInput = value;

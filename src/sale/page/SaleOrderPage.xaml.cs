@@ -370,7 +370,7 @@ namespace NordeTec.sale.page
                 foreach (SaleProduct sp in saleProducts)
                 {
                     //销售单据 核算时 如果供货商不抹零 货主抹零优先
-                    this._observedModifiableSaleProducts.Add(new ModifiableSaleProduct(sp, true, supplyPreYhEnabled, allowSupplyPreYh));
+                    this._observedModifiableSaleProducts.Add(new ModifiableSaleProduct(sp, allowSaleFreePrice, supplyPreYhEnabled, allowSupplyPreYh));
                 }
 
                 // Must follow the row loop. It also overrides the write-off label visibility set
@@ -394,6 +394,7 @@ namespace NordeTec.sale.page
             this.NormalDockPanel.Visibility = isModify ? Visibility.Collapsed : Visibility.Visible;
             this.ModifyDockPanel.Visibility = isModify ? Visibility.Visible : Visibility.Collapsed;
             this.SaleSummaryControl.ShowHideButtons(!isModify);
+            this._outInterface.IsOnModify(isModify);
         }
 
         private void ResetModifyTotalInfo()
@@ -882,8 +883,8 @@ namespace NordeTec.sale.page
             {
                 SetPreYhVisibleOrCollapsed();
                 _isMqSetPreYh = false;
-                _isYhWindowShow = false;
             }
+            _isYhWindowShow = false;
         }
 
         public void UpdateYh(Dictionary<string, decimal> yhMap)

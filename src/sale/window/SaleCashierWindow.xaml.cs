@@ -14,6 +14,7 @@ using NordeTec.customize;
 using NordeTec.pending.service;
 using NordeTec.print.model;
 using NordeTec.print.utils;
+using NordeTec.result;
 using NordeTec.sale.model;
 using NordeTec.vip.model;
 
@@ -140,11 +141,12 @@ namespace NordeTec.sale.window
             {
                 var postSale = _saleCashierModel.MakePostSale();
                 LoadingWindow.Current.Show(this);
-                var result = await Task.Run(() => ByHttpClient.Post<Sale>("/tenant/sales", postSale));
+                var result = await Task.Run(() => Submit(postSale));
                 LoadingWindow.Current.Hide();
                 if (result.Code != "1")
                 {
                     ByHttpClient.HandleErrorMessage(result, this);
+                    SubmitFailed(result);
                     return;
                 }
 
@@ -165,22 +167,7 @@ namespace NordeTec.sale.window
                     }
                 }
 
-                if (_fromPendingSale)
-                {
-                    PendingSaleService.DeleteById(_sale.Id);
-                    SaleWindow.Current?.RetrievePendingOrders();
-                }
-                else
-                {
-                    SaleWindow.Current?.ClearCart();
-                }
-
-                if (PrintCheckBox.IsChecked == true && PrintUtils.CanPrint(this))
-                {
-                    PrintUtils.PrintSale(result.Data, accountBalance);
-                }
-
-                new MessageWindow(_saleCashierModel.IsBackSale ? "退货成功！" : "收银成功！", false, false, this, MessageType.Success).ShowDialog(false, true);
+                Saved(result.Data, accountBalance);
                 Close();
             }
             finally
@@ -188,6 +175,44 @@ namespace NordeTec.sale.window
                 LoadingWindow.Current.Hide();
                 _isOnSubmit = false;
             }
+        }
+
+        /// <summary>
+        /// 提交销售单 (在后台线程调用)
+        /// </summary>
+        protected virtual Result<Sale> Submit(PostSale postSale)
+        {
+            return ByHttpClient.Post<Sale>("/tenant/sales", postSale);
+        }
+
+        /// <summary>
+        /// 提交失败 (错误信息已提示)
+        /// </summary>
+        protected virtual void SubmitFailed(Result<Sale> result)
+        {
+        }
+
+        /// <summary>
+        /// 提交成功：清空购物车或删除挂单，打印，提示
+        /// </summary>
+        protected virtual void Saved(Sale sale, decimal accountBalance)
+        {
+            if (_fromPendingSale)
+            {
+                PendingSaleService.DeleteById(_sale.Id);
+                SaleWindow.Current?.RetrievePendingOrders();
+            }
+            else
+            {
+                SaleWindow.Current?.ClearCart();
+            }
+
+            if (PrintCheckBox.IsChecked == true && PrintUtils.CanPrint(this))
+            {
+                PrintUtils.PrintSale(sale, accountBalance);
+            }
+
+            new MessageWindow(_saleCashierModel.IsBackSale ? "退货成功！" : "收银成功！", false, false, this, MessageType.Success).ShowDialog(false, true);
         }
 
         private void Close_Click(object sender, RoutedEventArgs e)

@@ -368,5 +368,44 @@ namespace NordeTec.sale.window
             if (!common.byenum.PermissionEnum.Check(common.byenum.PermissionEnum.InventoryCheck, this)) return;
             new inventory.window.InventoryWindow(this).ShowDialog();
         }
+
+        /// <summary>
+        /// 销售单据
+        /// </summary>
+        private void SaleOrder_Click(object sender, RoutedEventArgs e)
+        {
+            new SaleOrderListWindow(this).ShowDialog();
+        }
+
+        /// <summary>
+        /// 销售单作废并重开：单据的客户和商品 (仍在售的) 放回购物车
+        /// </summary>
+        public void Reuse(Sale sale)
+        {
+            if (_saleWindowModel.CartProducts.Count > 0 || _saleWindowModel.IsBackSaleMode || _saleWindowModel.IsBd)
+            {
+                new MessageWindow("请先完成当前销售操作！", false, false, this).ShowDialog();
+                return;
+            }
+            var products = ProductService.SelectByIds(sale.ProductList.Select(p => p.ProductId).ToList()) ?? new List<Product>();
+            foreach (var saleProduct in sale.ProductList)
+            {
+                var product = products.FirstOrDefault(p => p.Id == saleProduct.ProductId);
+                if (product == null) continue;
+                var cartProduct = _saleWindowModel.GetCartProduct(product);
+                cartProduct.InitValue(saleProduct.ProductCount.GetValueOrDefault(), saleProduct.ProductWeight.GetValueOrDefault(), saleProduct.ProductPrice.GetValueOrDefault(),
+                    saleProduct.SaleMoney.GetValueOrDefault(), saleProduct.PreYhMoney.GetValueOrDefault(), null);
+                _saleWindowModel.Put(cartProduct);
+            }
+            var vip = VipComboBox.Items.OfType<Vip>().FirstOrDefault(v => v.Id == sale.VipId);
+            if (vip != null)
+            {
+                VipComboBox.SelectedItem = vip;
+            }
+            if (_saleWindowModel.CartProducts.Count < sale.ProductList.Count)
+            {
+                new MessageWindow("部分商品已下架，未放回购物车！", false, false, this).ShowDialog();
+            }
+        }
     }
 }
