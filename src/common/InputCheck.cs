@@ -29,5 +29,17 @@ namespace NordeTec.common
         {
             return text != null && Regex.IsMatch(text, "^[a-zA-Z0-9]+$");
         }
+
+        /// <summary>
+        /// 输入框中的数字：只保留数字和第一个小数点，"." 开头时补 0，如 "1a2.3.4" → "12.34"
+        /// </summary>
+        public static string MakeDecimalValue(string text)
+        {
+            if (string.IsNullOrEmpty(text)) return text;
+            var value = Regex.Replace(text, "[^0-9.]", "");
+            var point = value.IndexOf('.');
+            if (point >= 0) value = value.Substring(0, point + 1) + value.Substring(point + 1).Replace(".", "");
+            return value.StartsWith(".") ? "0" + value : value;
+        }
     }
 }

@@ -19,5 +19,15 @@ namespace NordeTec.result
         public string SysTime { get; set; }
 
         public Dictionary<string, object> Others { get; set; }
+
+        /// <summary>
+        /// 列表查询的合计值
+        /// </summary>
+        public Dictionary<string, object> Statistics { get; set; }
+
+        /// <summary>
+        /// 列表查询的总条数 (分页用)
+        /// </summary>
+        public long Total { get; set; }
     }
 }

@@ -105,5 +105,13 @@ namespace NordeTec.sale.window
             if (!common.byenum.PermissionEnum.Check(common.byenum.PermissionEnum.InventoryCheck, this)) return;
             new inventory.window.InventoryWindow(this).ShowDialog();
         }
+
+        /// <summary>
+        /// 货主支出
+        /// </summary>
+        private void SupplierSz_Click(object sender, RoutedEventArgs e)
+        {
+            new sz.window.SzOrderListWindow(this).Show();
+        }
     }
 }

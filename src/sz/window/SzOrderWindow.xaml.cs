@@ -51,7 +51,7 @@ namespace NordeTec.sz.window {
             // 支出信息
             SzName.Text = _supplierSz.SzTypeName;
             PayMoney.Text = "￥" + _supplierSz.ActualPaidMoneyAsString;
-            PayMoneyDx.Text = Dx.MoneyToUpper(_supplierSz.PayMoney.ToString());
+            PayMoneyDx.Text = Dx.MoneyToUpper(_supplierSz.ActualPaidMoneyAsString);
             PayMode.Text = _supplierSz.ZFFS;
         }
 
