@@ -69,5 +69,17 @@ namespace NordeTec.sale.model
         {
             get { return PayList == null ? null : PayModeEnum.NameOf(PayList.Select(p => p.PayMode)); }
         }
+
+        /// <summary>
+        /// 单据类型名称 (未知编码时为编码本身)
+        /// </summary>
+        public string DocumentTypeName
+        {
+            get
+            {
+                var type = DocumentTypeEnum.FromCode(DocumentType);
+                return type == null ? DocumentType : type.Name;
+            }
+        }
     }
 }

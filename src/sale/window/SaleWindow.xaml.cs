@@ -105,5 +105,13 @@ namespace NordeTec.sale.window
             if (!common.byenum.PermissionEnum.Check(common.byenum.PermissionEnum.InventoryCheck, this)) return;
             new inventory.window.InventoryWindow(this).ShowDialog();
         }
+
+        /// <summary>
+        /// 客户单据
+        /// </summary>
+        private void VipOrder_Click(object sender, RoutedEventArgs e)
+        {
+            new vip.window.VipOrderWindow(this).ShowDialog();
+        }
     }
 }

@@ -17,7 +17,6 @@ using NordeTec.common.byenum;
 using NordeTec.common.cache;
 using NordeTec.common.utils;
 using NordeTec.confirm.window;
-using NordeTec.login.cache;
 using NordeTec.main.window;
 using NordeTec.print.utils;
 using NordeTec.result;

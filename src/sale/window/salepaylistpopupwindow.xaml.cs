@@ -67,8 +67,11 @@ namespace NordeTec.sale.window
                 // than queued.
                 if (_loading) return;
                 _loading = true;
-                // The list is cleared first, so a failed or empty response leaves it empty.
+                // The list and its selection are cleared first, so a failed or empty response
+                // leaves both empty and a void cannot go out with a stale count.
                 _observedSaleList.Clear();
+                _bySalePage.SelectedCount = 0;
+                SelectAllCheckBox.IsChecked = false;
                 LoadingWindow.Current.Show(this);
                 var url = $"/tenant/sales/{_saleId}/pay";
                 var result =
