@@ -71,6 +71,11 @@ namespace NordeTec.sale.model
         }
 
         /// <summary>
+        /// 补单：1
+        /// </summary>
+        public byte? Bd { get; set; }
+
+        /// <summary>
         /// 单据类型名称 (未知编码时为编码本身)
         /// </summary>
         public string DocumentTypeName

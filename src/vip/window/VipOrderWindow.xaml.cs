@@ -226,6 +226,8 @@ namespace NordeTec.vip.window
                     var balance = result.Others != null && result.Others.ContainsKey("accountBalance")
                         ? Convert.ToDecimal(result.Others["accountBalance"])
                         : _balance - money;
+                    // 本地的客户余额也改为退款后的
+                    SqliteHelper.Instance.Update(new Vip { Id = _vip.Id, AccountBalance = balance });
                     if (isPrint && result.Data != null && PrintUtils.CanPrint(this))
                         PrintUtils.PrintVipJs(result.Data, balance, true);
                     new MessageWindow("退款成功！", false, false, this, MessageType.Success).ShowDialog(false, true);
