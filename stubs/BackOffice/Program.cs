@@ -271,6 +271,7 @@ app.MapPost("/api/tenant/shifts", (HttpRequest req, List<JsonObject> shifts) =>
 InventoryApi.Map(app, db);
 SalesApi.Map(app, db);
 SupplierSzsApi.Map(app, db);
+SaleDocsApi.Map(app, db);
 
 app.MapFallback((HttpRequest req) => Fail("404", $"后台替身没有这个接口：{req.Method} {req.Path}"));
 

@@ -2,7 +2,8 @@
 // kind "sales", in the shape the client reads back (sale code, times, member, employee, lines with
 // their product names, pays); pays by member balance (YE) or credit (SZ) lower the member's balance
 // for a sale and raise it for a return, and the new balance is returned in others.accountBalance;
-// the owners' write-offs and the whole-order rounding are stored as a pay of mode YH (优惠).
+// the owners' write-offs and the whole-order rounding are stored as a pay of mode YH (优惠); a
+// member's refund (HYTK, no lines) lowers the member's balance by its amount.
 // PATCH /api/tenant/products/batch stores price, sale mode and enable-flag changes of products; the
 // products go out again in the next sync.
 using System.Globalization;
@@ -20,11 +21,12 @@ static class SalesApi
                 if (db.SessionOf(req) is not { } session) return SessionTimeout();
                 var (shop, empId) = session;
                 var documentType = Str(body["documentType"]) ?? "XS";
-                if (documentType != "XS" && documentType != "XT") return Fail("sale.000001", "单据类型不正确！");
-                if (body["productList"] is not JsonArray items || items.Count == 0) return Fail("sale.000002", "请先选择商品！");
+                if (documentType != "XS" && documentType != "XT" && documentType != "HYTK") return Fail("sale.000001", "单据类型不正确！");
+                var items = body["productList"] as JsonArray ?? new JsonArray();
+                if (items.Count == 0 && documentType != "HYTK") return Fail("sale.000002", "请先选择商品！");
                 var vip = shop.Lists["vip"].FirstOrDefault(v => Str(v.Data["id"]) == Str(body["vipId"]) && Str(v.Data["delFlag"]) != "1");
                 var pays = body["payList"] as JsonArray ?? new JsonArray();
-                var onAccount = pays.Where(p => Str(p?["payMode"]) is "YE" or "SZ").Sum(p => Dec(p!["money"]) ?? 0);
+                var onAccount = documentType == "HYTK" ? Math.Abs(Dec(body["orderPayMoney"]) ?? 0) : pays.Where(p => Str(p?["payMode"]) is "YE" or "SZ").Sum(p => Dec(p!["money"]) ?? 0);
                 if (onAccount != 0 && (vip == null || Str(vip.Data["vipCode"]) == "0000"))
                     return Fail("sale.000003", "散客不能使用充值卡或赊账！");
 

@@ -376,5 +376,13 @@ namespace NordeTec.sale.window
         {
             new sz.window.SzOrderListWindow(this).Show();
         }
+
+        /// <summary>
+        /// 客户单据
+        /// </summary>
+        private void VipOrder_Click(object sender, RoutedEventArgs e)
+        {
+            new vip.window.VipOrderWindow(this).ShowDialog();
+        }
     }
 }
