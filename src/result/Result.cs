@@ -19,5 +19,10 @@ namespace NordeTec.result
         public string SysTime { get; set; }
 
         public Dictionary<string, object> Others { get; set; }
+
+        /// <summary>
+        /// 总条数 (请求头 Query-Count 为 1 时返回)，分页用
+        /// </summary>
+        public long Total { get; set; }
     }
 }

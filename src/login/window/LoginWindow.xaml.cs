@@ -605,6 +605,7 @@ namespace NordeTec.login.window {
         ShiftService.UploadShift();
         PrintConfig.Set("last_print_document_type", "");
         PendingSaleService.DeleteUnnecessaryPendingSale();
+        noticeorder.service.NoticeOrderService.DeleteDeal();
       });
     }
 

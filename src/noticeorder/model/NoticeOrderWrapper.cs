@@ -95,5 +95,10 @@ namespace NordeTec.noticeorder.model
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
+
+        /// <summary>
+        /// 网单列表的一行对应的通知单 (商品明细、补打)
+        /// </summary>
+        public NoticeOrder NoticeOrder { get; set; }
     }
 }

@@ -62,9 +62,13 @@ namespace NordeTec.noticeorder.window
                     return;
                 }
                 _observableCollection.Clear();
-                // The count was just found non-zero, so the oldest id is expected to load; the
-                // loop below relies on a non-null order.
                 _noticeOrder = NoticeOrderService.SelectNoticeOrderWithDetailsById(noticeOrderId);
+                // 计数之后该单已被推送删除：先隐藏，删除后的推送会再次刷新
+                if (_noticeOrder == null)
+                {
+                    this.DoHide();
+                    return;
+                }
                 this.SetNoticeOrderValue(_noticeOrder);
                 foreach (var noticeOrderDetail in _noticeOrder.ProductList)
                 {
@@ -97,8 +101,11 @@ namespace NordeTec.noticeorder.window
 
             if (!string.IsNullOrWhiteSpace(noticeOrder.Description))
             {
-                // Without a description the previous order's text stays in place.
                 _noticeOrderWrapper.Description = noticeOrder.Description.Replace("| |", " ");
+            }
+            else
+            {
+                _noticeOrderWrapper.Description = "";
             }
             _noticeOrderWrapper.OrderCode = noticeOrder.OrderCode;
         }

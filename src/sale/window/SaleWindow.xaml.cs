@@ -27,6 +27,7 @@ namespace NordeTec.sale.window
             };
             TenantNameTextBlock.Text = TenantInfoCache.TenantInfo?.TenantName;
             ResetEmployeeInfo();
+            Loaded += NoticeOrderWindow_OnLoaded;
         }
 
         /// <summary>
@@ -104,6 +105,41 @@ namespace NordeTec.sale.window
         {
             if (!common.byenum.PermissionEnum.Check(common.byenum.PermissionEnum.InventoryCheck, this)) return;
             new inventory.window.InventoryWindow(this).ShowDialog();
+        }
+
+        /// <summary>
+        /// 网单：在线通知单列表
+        /// </summary>
+        private void NoticeOrder_Click(object sender, RoutedEventArgs e)
+        {
+            new noticeorder.window.NoticeOrderListWindow(this).Show();
+        }
+
+        private noticeorder.window.NoticeOrderWindow _noticeOrderWindow;
+
+        /// <summary>
+        /// 通知单弹窗：有待确认的通知单时显示，推送 noticeorder 和同步完成后刷新
+        /// </summary>
+        private void NoticeOrderWindow_OnLoaded(object sender, RoutedEventArgs e)
+        {
+            _noticeOrderWindow = new noticeorder.window.NoticeOrderWindow(this);
+            _noticeOrderWindow.Show();
+            _noticeOrderWindow.UpdateOrderCount();
+            ByMqttClient.MessageDealer += NoticeOrderMqttMsgReceived;
+            SyncService.SyncComplete += _noticeOrderWindow.UpdateOrderCount;
+            Closed += (s, args) =>
+            {
+                ByMqttClient.MessageDealer -= NoticeOrderMqttMsgReceived;
+                SyncService.SyncComplete -= _noticeOrderWindow.UpdateOrderCount;
+            };
+        }
+
+        private void NoticeOrderMqttMsgReceived(string key, object o)
+        {
+            if ("noticeorder" == key)
+            {
+                _noticeOrderWindow.UpdateOrderCount();
+            }
         }
     }
 }
