@@ -272,6 +272,7 @@ InventoryApi.Map(app, db);
 SalesApi.Map(app, db);
 SupplierSzsApi.Map(app, db);
 SaleDocsApi.Map(app, db);
+NoticeOrdersApi.Map(app, db);
 
 app.MapFallback((HttpRequest req) => Fail("404", $"后台替身没有这个接口：{req.Method} {req.Path}"));
 
