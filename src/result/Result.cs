@@ -19,5 +19,10 @@ namespace NordeTec.result
         public string SysTime { get; set; }
 
         public Dictionary<string, object> Others { get; set; }
+
+        /// <summary>
+        /// 分页查询的总条数
+        /// </summary>
+        public long Total { get; set; }
     }
 }

@@ -217,6 +217,28 @@ namespace NordeTec.Tests
         }
 
         [Fact]
+        public void SupplierBillTotalsWhatItsBatchesStillOwe()
+        {
+            var supplier = new Supplier { SupplierName = "李四" };
+            var documents = new List<SupplyBalance>
+            {
+                new SupplyBalance { DocumentType = "DXHS", SupplyBatchCode = "001-001", CarNo = "京A", CreatedTime = Recorded, SaleMoney = 500, SzMoney = 20, DxMoney = 30, HsMoney = 450, QkMoney = 450, QkPaidMoney = 450 },
+                new SupplyBalance { DocumentType = "GSJS", CreatedTime = Recorded.AddDays(1), PayModes = "XJ", PayMoney = 600 },
+                new SupplyBalance { DocumentType = "DXHS", SupplyBatchCode = "001-002", CarNo = "京A", CreatedTime = Recorded.AddDays(2), SaleMoney = 400, HsMoney = 400, QkMoney = 400, QkPaidMoney = 150 }
+            };
+
+            DzSummaryInfo summary = DzSummaryInfo.Of(documents);
+
+            Assert.Equal(3, summary.Count);
+            Assert.Equal(900, summary.SaleMoney);
+            Assert.Equal(850, summary.HsMoney);
+            Assert.Equal(250, summary.QkMoney);
+            PrintConfig.Set("print_wide_size", "");
+            string text = XDocument.Parse(PrintUtils.MakeSupplierDz(PrintUtilsSupplierDz.MakeSqzd(documents, supplier, summary), 0, out _)).Root.Value;
+            ContainsAll(text, "鲜果行(货主账单)", "单数:3", "应结货款:250.00");
+        }
+
+        [Fact]
         public void VoidedDocumentCarriesTheVoidRemark()
         {
             var sale = new Sale

@@ -1,3 +1,7 @@
+using System.Collections.Generic;
+using NordeTec.common.byenum;
+using NordeTec.supply.model;
+
 namespace NordeTec.print.model
 {
     /// <summary>
@@ -33,5 +37,23 @@ namespace NordeTec.print.model
         /// 累计 (应结变动列的合计)
         /// </summary>
         public decimal LjMoney { get; set; }
+
+        /// <summary>
+        /// 对账单的合计：单数为单据数，金额为其中批次单 (DXHS) 的合计，应结货款为各批次的应结减已结
+        /// </summary>
+        public static DzSummaryInfo Of(List<SupplyBalance> supplyBalanceList)
+        {
+            var dzSummaryInfo = new DzSummaryInfo { Count = supplyBalanceList.Count };
+            foreach (var supplyBalance in supplyBalanceList)
+            {
+                if (supplyBalance.DocumentType != DocumentTypeEnum.DXHS.Code) continue;
+                dzSummaryInfo.SaleMoney += supplyBalance.SaleMoney.GetValueOrDefault();
+                dzSummaryInfo.SzMoney += supplyBalance.SzMoney.GetValueOrDefault();
+                dzSummaryInfo.DxMoney += supplyBalance.DxMoney.GetValueOrDefault();
+                dzSummaryInfo.HsMoney += supplyBalance.HsMoney.GetValueOrDefault();
+                dzSummaryInfo.QkMoney += supplyBalance.QkMoney.GetValueOrDefault() - supplyBalance.QkPaidMoney.GetValueOrDefault();
+            }
+            return dzSummaryInfo;
+        }
     }
 }

@@ -105,5 +105,13 @@ namespace NordeTec.sale.window
             if (!common.byenum.PermissionEnum.Check(common.byenum.PermissionEnum.InventoryCheck, this)) return;
             new inventory.window.InventoryWindow(this).ShowDialog();
         }
+
+        /// <summary>
+        /// 货主单据
+        /// </summary>
+        private void SupplierOrder_Click(object sender, RoutedEventArgs e)
+        {
+            new supply.window.SupplierOrderWindow(this).ShowDialog();
+        }
     }
 }

@@ -138,5 +138,13 @@ namespace NordeTec.supply.model
             BeanUtils.CopyProperties(supplyBalance, this);
             OnPropertyChanged(string.Empty);
         }
+
+        /// <summary>
+        /// 单据类型名称 (如 结算、平账)
+        /// </summary>
+        public string DocumentTypeName
+        {
+            get { return DocumentTypeEnum.FromCode(DocumentType)?.Name; }
+        }
     }
 }

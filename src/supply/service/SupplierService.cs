@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
 using NordeTec.common;
@@ -27,6 +28,18 @@ namespace NordeTec.supply.service
         public static List<Supplier> SelectAll()
         {
             return SqliteHelper.Instance.Query<Supplier>("select * from t_supplier where enable_flag = 1 order by px asc");
+        }
+
+        /// <summary>
+        /// 货主的货款余额 (本地 t_supplier)，没有该货主时为 0
+        /// </summary>
+        public static decimal SelectAccountBalance(string supplierId)
+        {
+            if (string.IsNullOrWhiteSpace(supplierId))
+                return 0;
+            var ret = SqliteHelper.Instance.ExecuteScalar("select account_balance from t_supplier where id = @id", new SQLiteParameter("@id", supplierId));
+            if (ret != null) return Convert.ToDecimal(ret);
+            return 0;
         }
     }
 }

@@ -129,7 +129,6 @@ namespace NordeTec.supply.window
                 {
                     reload = true;
                     new MessageWindow("作废成功！", false, false, this, MessageType.Success).ShowDialog(false, true);
-                    ButtonClose_OnClick(null, null);
                 }
                 else
                 {

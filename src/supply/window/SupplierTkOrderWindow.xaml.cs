@@ -88,7 +88,6 @@ namespace NordeTec.supply.window {
                 if (result.Code == "1") {
                     b = true;
                     new MessageWindow("作废成功！",false,false,this,MessageType.Success).ShowDialog();
-                    ButtonClose_OnClick(null, null);
                 } else {
                     // A state of 0 in this reply still refreshes the caller and closes the window,
                     // and the error message is shown as well. A state that can't be read is logged

@@ -74,8 +74,10 @@ namespace NordeTec.supply.window
                 _loading = true;
 
 
-                //清空原数据
+                //清空原数据 (选中数和全选一并清空)
                 _observedJsList.Clear();
+                _bySalePage.SelectedCount = 0;
+                SelectAllCheckBox.IsChecked = false;
 
                 LoadingWindow.Current.Show(this);
 

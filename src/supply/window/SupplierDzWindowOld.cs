@@ -1,0 +1,143 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using System.Windows;
+using NordeTec.common;
+using NordeTec.common.byenum;
+using NordeTec.common.utils;
+using NordeTec.confirm.window;
+using NordeTec.customize;
+using NordeTec.print.model;
+using NordeTec.print.utils;
+using NordeTec.supply.model;
+
+namespace NordeTec.supply.window
+{
+    /// <summary>
+    /// 货主对账单：货主单据的列表，另可打印时间段内的对账、全部账单、货主账单，和所选结算单的结算-批次单明细
+    /// (设置了宽幅纸张时打印宽幅)
+    /// </summary>
+    public class SupplierDzWindowOld : SupplierOrderWindow
+    {
+        public SupplierDzWindowOld(SupplierOrderWindow owner) : base(owner)
+        {
+            Title = TitleTextBlock.Text = "货主对账单";
+            AddButton("对账", Dz_Click);
+            AddButton("全部账单", Ckzd_Click);
+            AddButton("货主账单", Sqzd_Click);
+            AddButton("结算-批次单明细", Jshs_Click);
+        }
+
+        private void AddButton(string content, RoutedEventHandler click)
+        {
+            var button = new ByButton { Content = content, Margin = new Thickness(4, 0, 4, 0) };
+            button.Click += click;
+            ButtonPanel.Children.Add(button);
+        }
+
+        private async void Dz_Click(object sender, RoutedEventArgs e)
+        {
+            var list = await RetrieveForPrint(PeriodQuery());
+            if (list == null) return;
+            var supplier = DzSupplier(list);
+            var dzSummaryInfo = DzSummaryInfo.Of(list);
+            double docHeight = 0;
+            PrintUtils.PrintSupplierDz(PrintUtils.IsWide()
+                ? PrintUtilsSupplierDz.MakeDzWide(list, supplier, dzSummaryInfo, out docHeight)
+                : PrintUtilsSupplierDz.MakeDz(list, supplier, dzSummaryInfo), docHeight);
+        }
+
+        private async void Ckzd_Click(object sender, RoutedEventArgs e)
+        {
+            var list = await RetrieveForPrint(PeriodQuery());
+            if (list == null) return;
+            var supplier = DzSupplier(list);
+            var dzSummaryInfo = DzSummaryInfo.Of(list);
+            double docHeight = 0;
+            PrintUtils.PrintSupplierDz(PrintUtils.IsWide()
+                ? PrintUtilsSupplierDz.MakeCkzdWide(list, supplier, dzSummaryInfo, out docHeight)
+                : PrintUtilsSupplierDz.MakeCkzd(list, supplier, dzSummaryInfo), docHeight);
+        }
+
+        private async void Sqzd_Click(object sender, RoutedEventArgs e)
+        {
+            var list = await RetrieveForPrint(PeriodQuery());
+            if (list == null) return;
+            var supplier = DzSupplier(list);
+            var dzSummaryInfo = DzSummaryInfo.Of(list);
+            double docHeight = 0;
+            PrintUtils.PrintSupplierDz(PrintUtils.IsWide()
+                ? PrintUtilsSupplierDz.MakeSqzdWide(list, dzSummaryInfo, supplier, out docHeight)
+                : PrintUtilsSupplierDz.MakeSqzd(list, supplier, dzSummaryInfo), docHeight);
+        }
+
+        /// <summary>
+        /// 所选结算单结算的批次单
+        /// </summary>
+        private async void Jshs_Click(object sender, RoutedEventArgs e)
+        {
+            var js = SupplyBalanceListView.SelectedItem as SupplyBalance;
+            if (js == null || (js.DocumentType != DocumentTypeEnum.GSJS_CODE && js.DocumentType != DocumentTypeEnum.GSXDJS_CODE))
+            {
+                new MessageWindow("请先选择一张结算单！", false, false, this).ShowDialog(false, true, 0);
+                return;
+            }
+            var list = await RetrieveForPrint("&jsId=" + js.Id);
+            if (list == null) return;
+            var dzSummaryInfo = DzSummaryInfo.Of(list);
+            double docHeight = 0;
+            PrintUtils.PrintSupplierDz(PrintUtils.IsWide()
+                ? PrintUtilsSupplierDz.MakeJshsWide(list, dzSummaryInfo, js, out docHeight)
+                : PrintUtilsSupplierDz.MakeJshs(list, dzSummaryInfo, js), docHeight);
+        }
+
+        private string PeriodQuery()
+        {
+            return "&st=" + DateTimeUtils.GetDateStartTimestamp(_headerModel.StartTime) +
+                   "&et=" + DateTimeUtils.GetDateEndTimestamp(_headerModel.EndTime);
+        }
+
+        /// <summary>
+        /// 对账单的货主：总货款为当前货款余额，时间段内的货款为最后一张单据后的余额
+        /// </summary>
+        private Supplier DzSupplier(List<SupplyBalance> list)
+        {
+            return new Supplier
+            {
+                Id = SelectedSupplier.Id,
+                SupplierName = SelectedSupplier.SupplierName,
+                AccountBalance = _accountBalance,
+                TimeAccountBalance = list[list.Count - 1].BalanceAfter
+            };
+        }
+
+        /// <summary>
+        /// 货主的全部单据 (不分页，按时间先后)；没有打印机、请求失败或没有单据时为 null
+        /// </summary>
+        private async Task<List<SupplyBalance>> RetrieveForPrint(string query)
+        {
+            if (SelectedSupplier == null || !PrintUtils.CanPrint(this)) return null;
+            try
+            {
+                LoadingWindow.Current.Show(this);
+                var url = "/tenant/supply-balances?sortType=asc&supplierId=" + SelectedSupplier.Id + query;
+                var result = await Task.Run(() => ByHttpClient.Get<List<SupplyBalance>>(url));
+                LoadingWindow.Current.Hide();
+                if (result.Code != "1")
+                {
+                    ByHttpClient.HandleErrorMessage(result, this);
+                    return null;
+                }
+                if (result.Data == null || result.Data.Count == 0)
+                {
+                    new MessageWindow("没有可打印的单据！", false, false, this).ShowDialog(false, true, 0);
+                    return null;
+                }
+                return result.Data;
+            }
+            finally
+            {
+                LoadingWindow.Current.Hide();
+            }
+        }
+    }
+}
