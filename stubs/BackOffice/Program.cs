@@ -273,6 +273,7 @@ SalesApi.Map(app, db);
 SupplierSzsApi.Map(app, db);
 SaleDocsApi.Map(app, db);
 NoticeOrdersApi.Map(app, db);
+SupplyBalancesApi.Map(app, db);
 
 app.MapFallback((HttpRequest req) => Fail("404", $"后台替身没有这个接口：{req.Method} {req.Path}"));
 

@@ -420,5 +420,13 @@ namespace NordeTec.sale.window
                 _noticeOrderWindow.UpdateOrderCount();
             }
         }
+
+        /// <summary>
+        /// 货主单据
+        /// </summary>
+        private void SupplierOrder_Click(object sender, RoutedEventArgs e)
+        {
+            new supply.window.SupplierOrderWindow(this).ShowDialog();
+        }
     }
 }
