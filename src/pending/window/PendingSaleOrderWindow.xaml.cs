@@ -486,7 +486,7 @@ namespace NordeTec.pending.window
                     }
 
                     this._observedModifiablePendingSaleProducts.Add(new ModifiablePendingSaleProduct(pendingSaleProduct,
-                        true, allowSupplyPreYh)
+                        allowSaleFreePrice, allowSupplyPreYh)
                     { InventoryCountAsString = inventoryCount });
                 }
 
@@ -659,18 +659,12 @@ namespace NordeTec.pending.window
                 var pendingSaleProduct = modifiableSaleProduct.PendingSaleProduct;
                 // The stored price is compared through PriceAfterDiscount, so a row counts as
                 // changed when the entered price differs from that value. Only changed rows are
-                // written.
+                // written, once every check below has passed.
                 if (pendingSaleProduct.ProductCount.GetValueOrDefault() != modifiableSaleProduct.ProductCount ||
                     pendingSaleProduct.PriceAfterDiscount.GetValueOrDefault() != modifiableSaleProduct.ProductPrice ||
                     pendingSaleProduct.ProductWeight.GetValueOrDefault() != modifiableSaleProduct.ProductWeight ||
                     modifiableSaleProduct.PendingSaleProduct.PreYhMoney.GetValueOrDefault() != modifiableSaleProduct.YhMoney)
                 {
-                    pendingSaleProduct.ProductCount = modifiableSaleProduct.ProductCount;
-                    pendingSaleProduct.ProductWeight = modifiableSaleProduct.ProductWeight;
-                    pendingSaleProduct.SaleMoney = modifiableSaleProduct.TotalMoney;
-                    pendingSaleProduct.ProductPrice = modifiableSaleProduct.ProductPrice;
-                    pendingSaleProduct.PreYhMoney = modifiableSaleProduct.YhMoney;
-
                     modifiedList.Add(modifiableSaleProduct.PendingSaleProduct);
                 }
                 ++i;
@@ -699,6 +693,16 @@ namespace NordeTec.pending.window
                 var messageWindow = new MessageWindow("金额过大  请分步操作！", false, false, this, MessageType.Info);
                 messageWindow.ShowDialog();
                 return;
+            }
+            foreach (var modifiableSaleProduct in _observedModifiablePendingSaleProducts)
+            {
+                var pendingSaleProduct = modifiableSaleProduct.PendingSaleProduct;
+                if (!modifiedList.Contains(pendingSaleProduct)) continue;
+                pendingSaleProduct.ProductCount = modifiableSaleProduct.ProductCount;
+                pendingSaleProduct.ProductWeight = modifiableSaleProduct.ProductWeight;
+                pendingSaleProduct.SaleMoney = modifiableSaleProduct.TotalMoney;
+                pendingSaleProduct.ProductPrice = modifiableSaleProduct.ProductPrice;
+                pendingSaleProduct.PreYhMoney = modifiableSaleProduct.YhMoney;
             }
             if (modifiedList.Count > 0)
             {
