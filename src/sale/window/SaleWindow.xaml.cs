@@ -368,5 +368,24 @@ namespace NordeTec.sale.window
             if (!common.byenum.PermissionEnum.Check(common.byenum.PermissionEnum.InventoryCheck, this)) return;
             new inventory.window.InventoryWindow(this).ShowDialog();
         }
+
+        /// <summary>
+        /// 挂单：查看、收银、作废、修改、打印挂单单据
+        /// </summary>
+        private void PendingSale_Click(object sender, RoutedEventArgs e)
+        {
+            new pending.window.PendingSaleOrderWindow(this).ShowDialog();
+        }
+
+        /// <summary>
+        /// 隐藏商品：各货主在售批次中隐藏的商品，恢复显示后刷新商品块
+        /// </summary>
+        private void HideProduct_Click(object sender, RoutedEventArgs e)
+        {
+            var supplierIds = SupplierService.SelectAll().Select(s => s.Id).ToList();
+            var products = ProductService.SelectAllProducts(supplierIds, OrderStateEnum.Normal) ?? new List<Product>();
+            new product.window.HideProductListWindow(this, products.Where(p => p.EnableFlag == 0).ToList()).ShowDialog();
+            ReloadProducts();
+        }
     }
 }
