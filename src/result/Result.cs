@@ -21,7 +21,12 @@ namespace NordeTec.result
         public Dictionary<string, object> Others { get; set; }
 
         /// <summary>
-        /// 分页查询时符合条件的总条数
+        /// 列表查询的合计值
+        /// </summary>
+        public Dictionary<string, object> Statistics { get; set; }
+
+        /// <summary>
+        /// 列表查询的总条数 (分页用)
         /// </summary>
         public long Total { get; set; }
     }
