@@ -19,5 +19,15 @@ namespace NordeTec.result
         public string SysTime { get; set; }
 
         public Dictionary<string, object> Others { get; set; }
+
+        /// <summary>
+        /// 列表的合计 (请求头 Query-Stat 时返回)
+        /// </summary>
+        public Dictionary<string, object> Statistics { get; set; }
+
+        /// <summary>
+        /// 列表的总条数
+        /// </summary>
+        public long Total { get; set; }
     }
 }

@@ -270,6 +270,7 @@ app.MapPost("/api/tenant/shifts", (HttpRequest req, List<JsonObject> shifts) =>
 // ---- documents: each area's paths stand in a file of their own ----
 InventoryApi.Map(app, db);
 SalesApi.Map(app, db);
+HsApi.Map(app, db);
 
 app.MapFallback((HttpRequest req) => Fail("404", $"后台替身没有这个接口：{req.Method} {req.Path}"));
 

@@ -95,5 +95,12 @@ namespace NordeTec.confirm.window {
                 Close();
             }
         }
+
+        /// <summary>
+        ///     确定按钮的文字
+        /// </summary>
+        public string ConfirmButtonText {
+            set { ConfirmButton.Content = value; }
+        }
     }
 }

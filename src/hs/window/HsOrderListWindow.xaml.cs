@@ -427,6 +427,25 @@ namespace NordeTec.hs.window
             this.Close();
         }
 
+        /// <summary>
+        /// 选择月份：查询该月的核算单
+        /// </summary>
+        private void MonthControl_OnMonthClick(object sender, MonthEventArgs e)
+        {
+            _headerModel.StartTime = new DateTime(e.MonthModel.Year, e.MonthModel.Month, 1);
+            _headerModel.EndTime = new DateTime(e.MonthModel.Year, e.MonthModel.Month, e.MonthModel.EndDay);
+            _hsPage.PageIndex = 0;
+            this.RetrieveOrders(_headerModel.StartTime, _headerModel.EndTime, _headerModel.Keyword);
+        }
+
+        /// <summary>
+        /// 帮助
+        /// </summary>
+        private void Help_Click(object sender, RoutedEventArgs e)
+        {
+            new HsHelpWindow(this).ShowDialog();
+        }
+
         public delegate void HsOrdersReload();
     }
 }

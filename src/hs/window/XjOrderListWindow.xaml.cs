@@ -11,6 +11,7 @@ using NordeTec.common;
 using NordeTec.common.byenum;
 using NordeTec.common.utils;
 using NordeTec.common.model;
+using NordeTec.customize;
 using NordeTec.confirm.window;
 using NordeTec.hs.model;
 using NordeTec.supply.model;
@@ -331,10 +332,11 @@ namespace NordeTec.hs.window {
             if (_loading) return;
             try {
                 _loading = true;
-                // The state filter and batch type filter used by RetrieveOrders are not sent here,
-                // so the appended row is filtered only by dates and keyword.
-                var url = "/tenant/supply-balances/xj?sortType=desc&pageIndex=1&pageSize=1&st=" + DateTimeUtils.GetDateStartTimestamp(_startTime) +
+                // The same state and batch type filters as RetrieveOrders, so the appended row
+                // matches the list.
+                var url = "/tenant/supply-balances/xj?state=1&sortType=desc&pageIndex=1&pageSize=1&st=" + DateTimeUtils.GetDateStartTimestamp(_startTime) +
                           "&et=" + DateTimeUtils.GetDateEndTimestamp(_endTime) + "&pt=" + pt;
+                if ((int)XjTypeComboBox.SelectedValue != XjTypeEnum.AllOrderType) url += "&batchState=" + XjTypeComboBox.SelectedValue;
                 if (!string.IsNullOrWhiteSpace(_headerModel.Keyword)) {
                     url += "&kw=" + _headerModel.Keyword.Trim();
                 }
@@ -416,6 +418,16 @@ namespace NordeTec.hs.window {
         }
 
         public void Reload() {
+            RetrieveOrders(_headerModel.StartTime, _headerModel.EndTime);
+        }
+
+        /// <summary>
+        /// 选择月份：查询该月的下架单
+        /// </summary>
+        private void MonthControl_OnMonthClick(object sender, MonthEventArgs e) {
+            _headerModel.StartTime = new DateTime(e.MonthModel.Year, e.MonthModel.Month, 1);
+            _headerModel.EndTime = new DateTime(e.MonthModel.Year, e.MonthModel.Month, e.MonthModel.EndDay);
+            _hsPage.PageIndex = 0;
             RetrieveOrders(_headerModel.StartTime, _headerModel.EndTime);
         }
     }

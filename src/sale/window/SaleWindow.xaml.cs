@@ -368,5 +368,21 @@ namespace NordeTec.sale.window
             if (!common.byenum.PermissionEnum.Check(common.byenum.PermissionEnum.InventoryCheck, this)) return;
             new inventory.window.InventoryWindow(this).ShowDialog();
         }
+
+        /// <summary>
+        /// 代销核算单列表
+        /// </summary>
+        private void HsOrderList_Click(object sender, RoutedEventArgs e)
+        {
+            new hs.window.HsOrderListWindow(this).ShowDialog();
+        }
+
+        /// <summary>
+        /// 下架单列表 (核算下架的批次)
+        /// </summary>
+        private void XjOrderList_Click(object sender, RoutedEventArgs e)
+        {
+            new hs.window.XjOrderListWindow(this).ShowDialog();
+        }
     }
 }
