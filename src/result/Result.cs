@@ -21,12 +21,12 @@ namespace NordeTec.result
         public Dictionary<string, object> Others { get; set; }
 
         /// <summary>
-        /// 列表的合计 (请求头 Query-Stat 时返回)
+        /// 列表查询的合计值
         /// </summary>
         public Dictionary<string, object> Statistics { get; set; }
 
         /// <summary>
-        /// 列表的总条数
+        /// 列表查询的总条数 (分页用)
         /// </summary>
         public long Total { get; set; }
     }

@@ -1,13 +1,16 @@
 // Supplier settlement (代销核算) and delisting (下架): the lists GET /api/tenant/supply-balances/hs
 // (settlements, documentType DXHS) and /xj (delisted batches, DXXJ), page by page for a date range
-// (st, et: ms since the epoch, on createdTimestamp), a keyword (kw) and the refill cursor pt, with
-// their totals in statistics when the Query-Stat header asks for them; GET
-// /api/tenant/supplies/batches/{id}/hs, a delisted batch with its sold products and its expenses
-// (documents of kind "supplier-szs" with that supplyBatchId), for settling it; and PostHs, the
-// settlement posted to POST /api/tenant/supply-balances with documentType DXHS: the batch marked
-// settled (supplyBatchState 2 on its delisting document), the supplier's balance raised by the
-// settled money (returned in others.accountBalance). Seeded documents without a createdTime are
-// dated in the last hours at start, so that they show in the client's default range (this month).
+// (st, et: ms since the epoch, on createdTimestamp), a keyword (kw), the filters state and
+// batchState, and the refill cursor pt, with their totals in statistics when the Query-Stat header
+// asks for them (products only when Request-Items names them); GET
+// /api/tenant/supplies/batches/{id}/hs, a delisted batch with its sold products (from its
+// delisting document) and its expenses (documents of kind "supplier-szs" with that supplyBatchId),
+// for settling it; PostHs, the settlement posted to POST /api/tenant/supply-balances with
+// documentType DXHS (fees per batch or per unit, the batch's expenses, the settled money added to
+// the supplier's balance, returned in others.accountBalance), which marks the batch settled (state
+// 2 on its delisting document and on the synced batch); Voided, called when a settlement is voided,
+// marks it unsettled again (3). Seeded documents without a createdTime are dated in the last hours
+// at start, so that they show in the client's default range (this month).
 using System.Globalization;
 using System.Text.Json.Nodes;
 using static Api;
@@ -78,11 +81,13 @@ static class HsApi
         var xj = Delisting(shop, batchId);
         if (xj == null) return Reply("sync_batch.000001", "批次不存在！", null, new { state = 0 });
         if (Str(xj["supplyBatchState"]) == "2") return Reply("sync_batch.000001", "该批次已核算！", null, new { state = 2 });
+        var supplier = SupplyBalancesApi.Supplier(shop, Str(xj["supplierId"]));
+        if (supplier == null) return Fail("supply_balance.000002", "货主不存在！");
 
         var hsType = Str(body["hsType"]) == "2" ? 2 : 1;
         var fees = (body["productList"] as JsonArray ?? new JsonArray()).ToDictionary(p => Str(p!["productId"]) ?? "", p => Dec(p!["unitDxFee"]) ?? 0);
         var products = new JsonArray();
-        decimal dxMoney = 0;
+        var dxMoney = hsType == 1 ? Dec(body["dxMoney"]) ?? 0 : 0;
         foreach (var node in xj["productList"]?.AsArray() ?? new JsonArray())
         {
             var p = (JsonObject)node!.DeepClone();
@@ -94,37 +99,40 @@ static class HsApi
             }
             products.Add(p);
         }
-        if (hsType == 1) dxMoney = Dec(body["dxMoney"]) ?? 0;
-        var szList = Expenses(shop, batchId).Select(s => new JsonObject { ["szTypeId"] = Str(s["szTypeId"]), ["szTypeName"] = Str(s["szTypeName"]), ["payModes"] = Str(s["payModes"]), ["payMoney"] = Dec(s["payMoney"]) }).ToList();
-        var szMoney = szList.Sum(s => Dec(s["payMoney"]) ?? 0);
+        var szList = Expenses(shop, batchId).Select(s => (JsonNode)new JsonObject { ["szTypeId"] = Str(s["szTypeId"]), ["szTypeName"] = Str(s["szTypeName"]), ["payModes"] = Str(s["payModes"]), ["payMoney"] = Dec(s["payMoney"]) }).ToArray();
+        var szMoney = szList.Sum(s => Dec(s!["payMoney"]) ?? 0);
         var saleMoney = Dec(xj["saleMoney"]) ?? 0;
-        var hsMoney = saleMoney - szMoney - dxMoney;
 
-        var supplier = shop.Lists["supplier"].FirstOrDefault(s => Str(s.Data["id"]) == Str(xj["supplierId"]));
-        var before = Dec(supplier?.Data["accountBalance"]) ?? 0;
-        if (supplier != null)
-        {
-            supplier.Data["accountBalance"] = before + hsMoney;
-            supplier.Touch();
-        }
-        var emp = shop.Lists["employee"].FirstOrDefault(e => Str(e.Data["id"]) == empId);
-        var docs = shop.Doc("supply-balances");
-        var doc = new JsonObject
-        {
-            ["id"] = Guid.NewGuid().ToString("N"), ["documentType"] = "DXHS", ["balanceCode"] = $"HS{DateTime.Now:yyyyMMdd}{docs.Count + 1:D4}",
-            ["hsType"] = hsType, ["saleMoney"] = saleMoney, ["dxMoney"] = dxMoney, ["szMoney"] = szMoney, ["hsMoney"] = hsMoney,
-            ["balanceBefore"] = before, ["balanceAfter"] = before + hsMoney, ["employeeId"] = empId, ["employeeCode"] = Str(emp?.Data["employeeCode"]),
-            ["employeeName"] = Str(emp?.Data["employeeName"]), ["description"] = Str(body["description"]), ["state"] = 1,
-            ["productList"] = products, ["szList"] = new JsonArray(szList.ToArray<JsonNode>()),
-        };
-        foreach (var key in new[] { "supplierId", "supplierCode", "supplierName", "supplierMobilePhone", "supplyBatchId", "supplyBatchCode", "carNo" })
-            doc[key] = xj[key]?.DeepClone();
+        var doc = SupplyBalancesApi.NewDoc(shop, empId, supplier, "DXHS", "HS");
+        foreach (var key in new[] { "supplyBatchId", "supplyBatchCode", "carNo" }) doc[key] = xj[key]?.DeepClone();
+        doc["hsType"] = hsType;
+        doc["saleMoney"] = saleMoney;
+        doc["szMoney"] = szMoney;
+        doc["dxMoney"] = dxMoney;
+        doc["hsMoney"] = saleMoney - szMoney - dxMoney;
+        doc["description"] = Str(body["description"]);
+        doc["productList"] = products;
+        doc["szList"] = new JsonArray(szList);
+        SetBatchState(shop, batchId, 2);
         doc["supplyBatchState"] = 2;
-        xj["supplyBatchState"] = 2;
-        Stamp(doc, DateTime.Now);
-        docs.Add(doc);
-        Console.WriteLine($"[supply-balances] {doc["balanceCode"]}: batch {doc["supplyBatchCode"]} settled, {hsMoney} for {shop.Username}");
-        return Ok(doc.DeepClone(), "核算成功", new { accountBalance = before + hsMoney });
+        SupplyBalancesApi.Add(shop, supplier, doc);
+        return Ok(doc.DeepClone(), "核算成功", new { accountBalance = SupplyBalancesApi.Balance(supplier) });
+    }
+
+    /// <summary>A voided settlement (DELETE /api/tenant/supply-balances) leaves its batch delisted and unsettled again.</summary>
+    public static void Voided(Shop shop, JsonObject doc)
+    {
+        if (Str(doc["documentType"]) == "DXHS" && Delisting(shop, Str(doc["supplyBatchId"])) != null) SetBatchState(shop, Str(doc["supplyBatchId"]), 3);
+    }
+
+    /// <summary>The batch's state on its delisting document and on the synced batch (which the expenses check).</summary>
+    static void SetBatchState(Shop shop, string? batchId, int state)
+    {
+        Delisting(shop, batchId)!["supplyBatchState"] = state;
+        var batch = shop.Lists["supplybatch"].FirstOrDefault(b => Str(b.Data["id"]) == batchId);
+        if (batch == null) return;
+        batch.Data["state"] = state;
+        batch.Touch();
     }
 
     /// <summary>The valid delisting document of a batch.</summary>

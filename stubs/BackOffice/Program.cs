@@ -271,6 +271,10 @@ app.MapPost("/api/tenant/shifts", (HttpRequest req, List<JsonObject> shifts) =>
 InventoryApi.Map(app, db);
 SalesApi.Map(app, db);
 HsApi.Map(app, db);
+SupplierSzsApi.Map(app, db);
+SaleDocsApi.Map(app, db);
+NoticeOrdersApi.Map(app, db);
+SupplyBalancesApi.Map(app, db);
 
 app.MapFallback((HttpRequest req) => Fail("404", $"后台替身没有这个接口：{req.Method} {req.Path}"));
 

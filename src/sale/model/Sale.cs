@@ -74,5 +74,17 @@ namespace NordeTec.sale.model
         /// 补单：1
         /// </summary>
         public byte? Bd { get; set; }
+
+        /// <summary>
+        /// 单据类型名称 (未知编码时为编码本身)
+        /// </summary>
+        public string DocumentTypeName
+        {
+            get
+            {
+                var type = DocumentTypeEnum.FromCode(DocumentType);
+                return type == null ? DocumentType : type.Name;
+            }
+        }
     }
 }

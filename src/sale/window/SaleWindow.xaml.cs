@@ -41,6 +41,7 @@ namespace NordeTec.sale.window
             };
             TenantNameTextBlock.Text = TenantInfoCache.TenantInfo?.TenantName;
             ResetEmployeeInfo();
+            Loaded += NoticeOrderWindow_OnLoaded;
         }
 
         /// <summary>
@@ -367,6 +368,84 @@ namespace NordeTec.sale.window
         {
             if (!common.byenum.PermissionEnum.Check(common.byenum.PermissionEnum.InventoryCheck, this)) return;
             new inventory.window.InventoryWindow(this).ShowDialog();
+        }
+
+        /// <summary>
+        /// 货主支出
+        /// </summary>
+        private void SupplierSz_Click(object sender, RoutedEventArgs e)
+        {
+            new sz.window.SzOrderListWindow(this).Show();
+        }
+
+        /// <summary>
+        /// 客户单据
+        /// </summary>
+        private void VipOrder_Click(object sender, RoutedEventArgs e)
+        {
+            new vip.window.VipOrderWindow(this).ShowDialog();
+        }
+
+        /// <summary>
+        /// 网单：在线通知单列表
+        /// </summary>
+        private void NoticeOrder_Click(object sender, RoutedEventArgs e)
+        {
+            new noticeorder.window.NoticeOrderListWindow(this).Show();
+        }
+
+        private noticeorder.window.NoticeOrderWindow _noticeOrderWindow;
+
+        /// <summary>
+        /// 通知单弹窗：有待确认的通知单时显示，推送 noticeorder 和同步完成后刷新
+        /// </summary>
+        private void NoticeOrderWindow_OnLoaded(object sender, RoutedEventArgs e)
+        {
+            _noticeOrderWindow = new noticeorder.window.NoticeOrderWindow(this);
+            _noticeOrderWindow.Show();
+            _noticeOrderWindow.UpdateOrderCount();
+            ByMqttClient.MessageDealer += NoticeOrderMqttMsgReceived;
+            SyncService.SyncComplete += _noticeOrderWindow.UpdateOrderCount;
+            Closed += (s, args) =>
+            {
+                ByMqttClient.MessageDealer -= NoticeOrderMqttMsgReceived;
+                SyncService.SyncComplete -= _noticeOrderWindow.UpdateOrderCount;
+            };
+        }
+
+        private void NoticeOrderMqttMsgReceived(string key, object o)
+        {
+            if ("noticeorder" == key)
+            {
+                _noticeOrderWindow.UpdateOrderCount();
+            }
+        }
+
+        /// <summary>
+        /// 货主单据
+        /// </summary>
+        private void SupplierOrder_Click(object sender, RoutedEventArgs e)
+        {
+            new supply.window.SupplierOrderWindow(this).ShowDialog();
+        }
+
+        /// <summary>
+        /// 挂单：查看、收银、作废、修改、打印挂单单据
+        /// </summary>
+        private void PendingSale_Click(object sender, RoutedEventArgs e)
+        {
+            new pending.window.PendingSaleOrderWindow(this).ShowDialog();
+        }
+
+        /// <summary>
+        /// 隐藏商品：各货主在售批次中隐藏的商品，恢复显示后刷新商品块
+        /// </summary>
+        private void HideProduct_Click(object sender, RoutedEventArgs e)
+        {
+            var supplierIds = SupplierService.SelectAll().Select(s => s.Id).ToList();
+            var products = ProductService.SelectAllProducts(supplierIds, OrderStateEnum.Normal) ?? new List<Product>();
+            new product.window.HideProductListWindow(this, products.Where(p => p.EnableFlag == 0).ToList()).ShowDialog();
+            ReloadProducts();
         }
 
         /// <summary>

@@ -1,10 +1,13 @@
 namespace NordeTec.sz.model {
     /// <summary>
-    /// 提交的货主支出：批次的支出 (类型、金额、支付方式)，或作废 (Id、Description)
+    /// 货主支出单请求体 (作废时为单据 Id 和作废原因)
     /// </summary>
     public class PostSupplierSz {
         public string Id { get; set; }
         public string Description { get; set; }
+        /// <summary>
+        /// 添加批次的支出：批次、支出类型、金额、支付方式
+        /// </summary>
         public string SupplyBatchId { get; set; }
         public string SzTypeId { get; set; }
         public decimal? PayMoney { get; set; }
