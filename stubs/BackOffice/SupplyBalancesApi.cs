@@ -86,6 +86,7 @@ static class SupplyBalancesApi
                     doc["rejectedEmployeeName"] = Str(emp?.Data["employeeName"]);
                     doc["rejectedTime"] = Now();
                     doc["rejectedDescription"] = Str(body["description"]);
+                    HsApi.Voided(shop, doc);
                     var supplier = Supplier(shop, Str(doc["supplierId"]));
                     if (supplier != null && Effect(doc) != 0)
                     {
@@ -107,6 +108,7 @@ static class SupplyBalancesApi
                 if (db.SessionOf(req) is not { } session) return SessionTimeout();
                 var (shop, empId) = session;
                 var type = Str(body["documentType"]);
+                if (type == "DXHS") return HsApi.PostHs(shop, empId, body);
                 if (type != "GSTK") return Fail("supply_balance.000003", "不支持的单据类型！");
                 var supplier = Supplier(shop, Str(body["supplierId"]));
                 if (supplier == null) return Fail("supply_balance.000002", "货主不存在！");

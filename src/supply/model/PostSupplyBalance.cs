@@ -23,5 +23,13 @@ namespace NordeTec.supply.model
         /// </summary>
         public string PayModes { get; set; }
         public decimal? PayMoney { get; set; }
+        /// <summary>
+        /// 代销核算 (DXHS)：批次、核算方式 (1 按批次 2 按数量)、代销费、核算货款和每个商品的单位代销费
+        /// </summary>
+        public string SupplyBatchId { get; set; }
+        public int? HsType { get; set; }
+        public decimal? DxMoney { get; set; }
+        public decimal? HsMoney { get; set; }
+        public List<PostSupplyBalanceProduct> ProductList { get; set; }
     }
 }

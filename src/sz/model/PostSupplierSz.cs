@@ -5,5 +5,12 @@ namespace NordeTec.sz.model {
     public class PostSupplierSz {
         public string Id { get; set; }
         public string Description { get; set; }
+        /// <summary>
+        /// 添加批次的支出：批次、支出类型、金额、支付方式
+        /// </summary>
+        public string SupplyBatchId { get; set; }
+        public string SzTypeId { get; set; }
+        public decimal? PayMoney { get; set; }
+        public string PayModes { get; set; }
     }
 }
