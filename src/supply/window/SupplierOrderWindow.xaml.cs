@@ -258,6 +258,47 @@ namespace NordeTec.supply.window
             }
         }
 
+        /// <summary>
+        /// 上架：为当前货主开上架单
+        /// </summary>
+        private void Supply_Click(object sender, RoutedEventArgs e)
+        {
+            var supplier = SelectedSupplier;
+            if (supplier == null) return;
+            if (!PermissionEnum.Check(PermissionEnum.Supply, this)) return;
+            new SupplyWindow(this, supplier).ShowDialog();
+        }
+
+        /// <summary>
+        /// 修改上架单：读取上架单，在上架窗口中修改
+        /// </summary>
+        private async void Modify_Click(object sender, RoutedEventArgs e)
+        {
+            var supplyBalance = ((FrameworkElement)sender).Tag as SupplyBalance;
+            var supplier = SelectedSupplier;
+            if (supplyBalance == null || supplier == null || _onLoadingDetail) return;
+            if (!PermissionEnum.Check(PermissionEnum.Supply, this) || !PermissionEnum.Check(PermissionEnum.OrderEdit, this)) return;
+            _onLoadingDetail = true;
+            try
+            {
+                LoadingWindow.Current.Show(this);
+                var result = await Task.Run(() => ByHttpClient.Get<Supply>("/tenant/supplies/" + supplyBalance.Id));
+                LoadingWindow.Current.Hide();
+                if (result.Code != "1")
+                {
+                    ByHttpClient.HandleErrorMessage(result, this);
+                    return;
+                }
+                if (result.Data == null) return;
+                new SupplyWindow(this, supplier, result.Data).ShowDialog();
+            }
+            finally
+            {
+                LoadingWindow.Current.Hide();
+                _onLoadingDetail = false;
+            }
+        }
+
         private void Recharge_Click(object sender, RoutedEventArgs e)
         {
             if (SelectedSupplier == null) return;

@@ -191,8 +191,8 @@ namespace NordeTec.supply.window
 
         private void ProductListBox_OnMouseUp(object sender, MouseButtonEventArgs e)
         {
-            // The cell checkbox is not hit-testable, so a row click is the toggle. It acts on
-            // SelectedItem rather than on the clicked container.
+            // A click on the row (off its checkbox, which handles its own click) is the toggle.
+            // It acts on SelectedItem rather than on the clicked container.
             var wrapperProductTemplate = (WrapperProductTemplate)ProductListBox.SelectedItem;
             if (wrapperProductTemplate == null) return;
 
