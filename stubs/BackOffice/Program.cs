@@ -274,6 +274,7 @@ SupplierSzsApi.Map(app, db);
 SaleDocsApi.Map(app, db);
 NoticeOrdersApi.Map(app, db);
 SupplyBalancesApi.Map(app, db);
+SuppliesApi.Map(app, db);
 
 app.MapFallback((HttpRequest req) => Fail("404", $"后台替身没有这个接口：{req.Method} {req.Path}"));
 
