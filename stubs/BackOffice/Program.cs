@@ -276,6 +276,7 @@ SaleDocsApi.Map(app, db);
 NoticeOrdersApi.Map(app, db);
 SupplyBalancesApi.Map(app, db);
 SaleEditApi.Map(app, db);
+SuppliesApi.Map(app, db);
 
 app.MapFallback((HttpRequest req) => Fail("404", $"后台替身没有这个接口：{req.Method} {req.Path}"));
 
