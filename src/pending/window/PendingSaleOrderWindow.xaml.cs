@@ -741,6 +741,8 @@ namespace NordeTec.pending.window
             //刷新汇总和物品清单
             this.SaleSummaryControl.PendingSale = null;
             SaleSummaryControl.PendingSale = _selectedSale;
+            // 左侧列表的金额 (SaleMoney 不通知变更) 重新显示
+            SaleOrderListBox.Items.Refresh();
 
             ResetModify(false);
 
