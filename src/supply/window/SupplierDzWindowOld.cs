@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows;
@@ -34,31 +35,29 @@ namespace NordeTec.supply.window
             ButtonPanel.Children.Add(button);
         }
 
-        private async void Dz_Click(object sender, RoutedEventArgs e)
+        private delegate string MakeWideStatement(List<SupplyBalance> list, Supplier supplier, DzSummaryInfo dzSummaryInfo, out double docHeight);
+
+        private void Dz_Click(object sender, RoutedEventArgs e)
         {
-            var list = await RetrieveForPrint(PeriodQuery());
-            if (list == null) return;
-            var supplier = DzSupplier(list);
-            var dzSummaryInfo = DzSummaryInfo.Of(list);
-            double docHeight = 0;
-            PrintUtils.PrintSupplierDz(PrintUtils.IsWide()
-                ? PrintUtilsSupplierDz.MakeDzWide(list, supplier, dzSummaryInfo, out docHeight)
-                : PrintUtilsSupplierDz.MakeDz(list, supplier, dzSummaryInfo), docHeight);
+            PrintPeriod(PrintUtilsSupplierDz.MakeDz, PrintUtilsSupplierDz.MakeDzWide);
         }
 
-        private async void Ckzd_Click(object sender, RoutedEventArgs e)
+        private void Ckzd_Click(object sender, RoutedEventArgs e)
         {
-            var list = await RetrieveForPrint(PeriodQuery());
-            if (list == null) return;
-            var supplier = DzSupplier(list);
-            var dzSummaryInfo = DzSummaryInfo.Of(list);
-            double docHeight = 0;
-            PrintUtils.PrintSupplierDz(PrintUtils.IsWide()
-                ? PrintUtilsSupplierDz.MakeCkzdWide(list, supplier, dzSummaryInfo, out docHeight)
-                : PrintUtilsSupplierDz.MakeCkzd(list, supplier, dzSummaryInfo), docHeight);
+            PrintPeriod(PrintUtilsSupplierDz.MakeCkzd, PrintUtilsSupplierDz.MakeCkzdWide);
         }
 
-        private async void Sqzd_Click(object sender, RoutedEventArgs e)
+        private void Sqzd_Click(object sender, RoutedEventArgs e)
+        {
+            PrintPeriod(PrintUtilsSupplierDz.MakeSqzd,
+                (List<SupplyBalance> list, Supplier supplier, DzSummaryInfo dzSummaryInfo, out double docHeight) =>
+                    PrintUtilsSupplierDz.MakeSqzdWide(list, dzSummaryInfo, supplier, out docHeight));
+        }
+
+        /// <summary>
+        /// 打印时间段内的对账单 (设置了宽幅纸张时打印宽幅)
+        /// </summary>
+        private async void PrintPeriod(Func<List<SupplyBalance>, Supplier, DzSummaryInfo, string> make, MakeWideStatement makeWide)
         {
             var list = await RetrieveForPrint(PeriodQuery());
             if (list == null) return;
@@ -66,8 +65,8 @@ namespace NordeTec.supply.window
             var dzSummaryInfo = DzSummaryInfo.Of(list);
             double docHeight = 0;
             PrintUtils.PrintSupplierDz(PrintUtils.IsWide()
-                ? PrintUtilsSupplierDz.MakeSqzdWide(list, dzSummaryInfo, supplier, out docHeight)
-                : PrintUtilsSupplierDz.MakeSqzd(list, supplier, dzSummaryInfo), docHeight);
+                ? makeWide(list, supplier, dzSummaryInfo, out docHeight)
+                : make(list, supplier, dzSummaryInfo), docHeight);
         }
 
         /// <summary>
