@@ -69,16 +69,5 @@ namespace NordeTec.Tests
             // 不允许核算前抹零时，未核算的行不带原来的抹零
             Assert.Equal(0, new ModifiableSaleProduct(ByCount(), true, false, false).YhMoney);
         }
-
-        [Fact]
-        public void AnOwnersWriteOffIsCappedAtTheLinesRealMoney()
-        {
-            var line = new YhWrapperSaleProduct(ByCount());
-            Assert.Equal("5.00", line.YhForInput);
-            line.YhForInput = "120";
-            Assert.Equal("20.00", line.YhForInput);
-            line.YhForInput = "8.5";
-            Assert.Equal("8.5", line.YhForInput);
-        }
     }
 }

@@ -192,6 +192,7 @@ namespace NordeTec.confirm.window
                     if (employee.Password != employeePassword)
                     {
                         PasswordBox1.Password = "";
+                        new MessageWindow("密码不正确！", false, false, this, MessageType.Error).ShowDialog(false, true);
                         PasswordBox1.Focus();
                         return;
                     }

@@ -1,3 +1,4 @@
+using System;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
@@ -102,6 +103,8 @@ namespace NordeTec.hs.window
                 }
                 else
                 {
+                    // 单据已作废 (state 0)：同样从列表中移除并关闭
+                    if (result.Code == "sync.000001" && result.Others != null && result.Others.ContainsKey("state") && Convert.ToString(result.Others["state"]) == "0") isSuccess = true;
                     ByHttpClient.HandleErrorMessage(result, this);
                 }
             }

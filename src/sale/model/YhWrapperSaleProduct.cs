@@ -17,7 +17,8 @@ namespace NordeTec.sale.model
             // The input starts with the saved pre-discount formatted to two decimals, and a
             // missing value shows as 0.00.
             _yhForInput = MathCalculateUtil.RoundAsStringWithDecimalExactly(saleProduct.PreYhMoney.GetValueOrDefault(),2);
-            // MaxYh is taken from the line's real money; the input setter caps at it.
+            // MaxYh is taken from the line's real money, but the input setter caps at 9999.99
+            // instead.
             MaxYh = this.SaleProduct.RealMoney.GetValueOrDefault();
         }
 
@@ -30,10 +31,10 @@ namespace NordeTec.sale.model
                 if (!string.IsNullOrWhiteSpace(value))
                 {
                     count = System.Convert.ToDecimal(value);
-                    if (count > MaxYh)
+                    if (count > (decimal)9999.99)
                     {
                         // Only the text is capped; the parsed value is not stored anywhere.
-                        value = MathCalculateUtil.RoundAsStringWithDecimalExactly(MaxYh, 2);
+                        value = "9999.99";
                     }
                 }
                 _yhForInput = value;

@@ -152,10 +152,11 @@ namespace NordeTec.sale.window
         private void SyncCompleted()
         {
             Dispatcher.Invoke(ReloadSuppliers);
+            Dispatcher.Invoke(ReloadVips);
         }
 
         /// <summary>
-        /// 推送：商品、批次、商品模板变化时刷新商品块，客户变化时刷新客户
+        /// 推送：商品、批次、商品模板变化时刷新商品块，客户变化时刷新客户，货主变化时刷新货主
         /// </summary>
         private void MqttMsgReceived(string key, object o)
         {
@@ -168,6 +169,10 @@ namespace NordeTec.sale.window
             else if (key == "vip")
             {
                 Dispatcher.Invoke(ReloadVips);
+            }
+            else if (key == "supplier")
+            {
+                Dispatcher.Invoke(ReloadSuppliers);
             }
         }
 
@@ -375,7 +380,7 @@ namespace NordeTec.sale.window
         /// </summary>
         private void SupplierSz_Click(object sender, RoutedEventArgs e)
         {
-            new sz.window.SzOrderListWindow(this).Show();
+            new sz.window.SzOrderListWindow(this).ShowDialog();
         }
 
         /// <summary>
@@ -384,6 +389,7 @@ namespace NordeTec.sale.window
         private void VipOrder_Click(object sender, RoutedEventArgs e)
         {
             new vip.window.VipOrderWindow(this).ShowDialog();
+            ReloadVips();
         }
 
         /// <summary>
@@ -466,7 +472,7 @@ namespace NordeTec.sale.window
                 new MessageWindow("请先完成当前销售操作！", false, false, this).ShowDialog();
                 return;
             }
-            var products = ProductService.SelectByIds(sale.ProductList.Select(p => p.ProductId).ToList()) ?? new List<Product>();
+            var products = ProductService.SelectAllProducts(sale.ProductList.Select(p => p.SupplierId).Distinct().ToList(), OrderStateEnum.Normal) ?? new List<Product>();
             foreach (var saleProduct in sale.ProductList)
             {
                 var product = products.FirstOrDefault(p => p.Id == saleProduct.ProductId);

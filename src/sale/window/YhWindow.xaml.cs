@@ -64,6 +64,12 @@ namespace NordeTec.sale.window
                 if (result.Code != "1")
                 {
                     ByHttpClient.HandleErrorMessage(result, this);
+                    // 单据已作废 (state 0)：关闭，单据窗口移除该单据
+                    if (result.Code == "sync.000001" && result.Others != null && result.Others.ContainsKey("state") && Convert.ToString(result.Others["state"]) == "0")
+                    {
+                        DoClose();
+                        _page.UpdateSale(null, true, false, false);
+                    }
                     return;
                 }
 

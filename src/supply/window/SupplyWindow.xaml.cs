@@ -25,6 +25,7 @@ namespace NordeTec.supply.window
         private readonly Supply _supply;
         private readonly ObservableCollection<SupplyItem> _observedItems = new ObservableCollection<SupplyItem>();
         private volatile bool _isOnSubmit;
+        private SupplyProductWindow _supplyProductWindow;
 
         /// <summary>
         /// 新上架
@@ -61,7 +62,14 @@ namespace NordeTec.supply.window
         {
             if (_supply == null)
             {
-                new SupplyProductWindow(this, _supplier.Id, ProductSelected, w => w.DoClose()).ShowDialog();
+                // 同一个选择窗口：关闭时隐藏，再次选择时重新显示 (保留已选中的商品)
+                if (_supplyProductWindow != null)
+                {
+                    _supplyProductWindow.DoShow();
+                    return;
+                }
+                _supplyProductWindow = new SupplyProductWindow(this, _supplier.Id, ProductSelected, w => w.DoHide());
+                _supplyProductWindow.ShowDialog();
                 return;
             }
             var initMap = new Dictionary<string, WrapperProductTemplate>();
@@ -197,6 +205,7 @@ namespace NordeTec.supply.window
 
         private void DoClose()
         {
+            _supplyProductWindow?.DoClose();
             ItemListView.ItemsSource = null;
             _observedItems.Clear();
             Owner.Activate();
