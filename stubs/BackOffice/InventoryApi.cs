@@ -1,7 +1,7 @@
 // Stock counts (盘点): POST /api/tenant/inventories stores the count as a document of kind
 // "inventories" and sets each counted product's stock to the counted quantity (its weight for a
 // product supplied by weight, supplyMode 1, else its piece count); the products go out again in the
-// next sync.
+// next sync. It returns the stored count (each line before/after/change and money, and the total).
 using System.Globalization;
 using System.Text.Json.Nodes;
 using static Api;
@@ -44,6 +44,7 @@ static class InventoryApi
                     ["createdTime"] = Now(),
                 };
                 var lines = new JsonArray();
+                decimal total = 0;
                 foreach (var (product, after) in counted)
                 {
                     var p = product.Data;
@@ -51,17 +52,20 @@ static class InventoryApi
                     var field = byWeight ? "inventoryWeight" : "inventoryCount";
                     var before = Dec(p[field]) ?? 0;
                     var price = Dec(p[byWeight ? "weightPrice" : "packagePrice"]) ?? 0;
+                    var money = Math.Round((after - before) * price, 2);
+                    total += money;
                     lines.Add(new JsonObject
                     {
                         ["productId"] = Str(p["id"]), ["productName"] = Str(p["productName"]),
                         ["supplyBatchCode"] = Str(p["supplyBatchCode"]), ["supplyMode"] = p["supplyMode"]?.DeepClone(),
                         ["inventoryBefore"] = before, ["inventoryAfter"] = after, ["changedCount"] = after - before,
-                        ["inventoryMoney"] = Math.Round((after - before) * price, 2),
+                        ["inventoryMoney"] = money,
                     });
                     p[field] = after;
                     product.Touch();
                 }
                 doc["productList"] = lines;
+                doc["inventoryMoney"] = total;
                 docs.Add(doc);
                 Console.WriteLine($"[inventories] {doc["inventoryCode"]}: {counted.Count} product(s) counted for {shop.Username}");
                 return Ok(doc.DeepClone(), "盘点成功");

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
 using NordeTec.common.cache;
+using NordeTec.inventory.model;
 using NordeTec.noticeorder.model;
 using NordeTec.pay.model;
 using NordeTec.pending.model;
@@ -188,6 +189,25 @@ namespace NordeTec.Tests
             foreach (string text in NarrowAndWide(() => PrintUtils.MakeOrder(noticeOrder, true, out _)))
             {
                 ContainsAll(text, "鲜果行(订单)", "微信:小王", "货主:2", "DD-001", "苹果", "赵六", "15.00", "二号路");
+            }
+        }
+
+        [Fact]
+        public void StockCountHoldsEachLineAndTheGainAndLoss()
+        {
+            var inventory = new Inventory
+            {
+                InventoryCode = "PD-001", SupplierName = "李四&子", SupplierMobilePhone = "13700000000", EmployeeName = "张三", CreatedTime = Recorded, InventoryMoney = -5,
+                ProductList = new List<InventoryItem>
+                {
+                    new InventoryItem { ProductName = "苹果<大>", SupplyBatchCode = "001", SupplyMode = 2, InventoryBefore = 10, InventoryAfter = 12, ChangedCount = 2, InventoryMoney = 30 },
+                    new InventoryItem { ProductName = "西瓜", SupplyBatchCode = "001", SupplyMode = 1, InventoryBefore = 50, InventoryAfter = 45, ChangedCount = -5, InventoryMoney = -35 }
+                }
+            };
+            foreach (string text in NarrowAndWide(() => PrintUtils.MakeInventory(inventory, true, out _)))
+            {
+                ContainsAll(text, "鲜果行(盘点单)", "PD-001", "货主:李四&子", "13700000000", "职员:张三", "打印:2024-05-06 07:08:09", "苹果<大>", "12件", "西瓜", "45公斤", "-35.00",
+                    "盘盈:2件 金额:30.00", "盘亏:5公斤 金额:35.00", "盈亏金额:-5.00");
             }
         }
 

@@ -9,6 +9,8 @@ using NordeTec.common.utils;
 using NordeTec.confirm.window;
 using NordeTec.inventory.control;
 using NordeTec.inventory.model;
+using NordeTec.print.model;
+using NordeTec.print.utils;
 using NordeTec.product.service;
 using NordeTec.supply.model;
 using NordeTec.supply.service;
@@ -36,6 +38,19 @@ namespace NordeTec.inventory.window
         private void Window_OnLoaded(object sender, RoutedEventArgs e)
         {
             if (SupplierComboBox.Items.Count > 0) SupplierComboBox.SelectedIndex = 0;
+            PrintCheckBox.IsChecked = PrintConfig.IsPrintFunc("print_pd");
+            PrintCheckBox.Checked += PrintCheckBox_OnChecked;
+            PrintCheckBox.Unchecked += PrintCheckBox_OnUnchecked;
+        }
+
+        private void PrintCheckBox_OnChecked(object sender, RoutedEventArgs e)
+        {
+            PrintConfig.Set("print_pd", "1");
+        }
+
+        private void PrintCheckBox_OnUnchecked(object sender, RoutedEventArgs e)
+        {
+            PrintConfig.Set("print_pd", "0");
         }
 
         /// <summary>
@@ -86,11 +101,15 @@ namespace NordeTec.inventory.window
                     Description = StringUtils.GetNullIfNullOrWhiteSpaceAndTrim(DescriptionTextBox.Text)
                 };
                 LoadingWindow.Current.Show(this);
-                var result = await Task.Run(() => ByHttpClient.Post<object>("/tenant/inventories", postInventory));
+                var result = await Task.Run(() => ByHttpClient.Post<Inventory>("/tenant/inventories", postInventory));
                 LoadingWindow.Current.Hide();
                 if (result.Code == "1")
                 {
                     isSuccess = true;
+                    if (PrintCheckBox.IsChecked == true && PrintUtils.CanPrint(this))
+                    {
+                        PrintUtils.PrintInventory(result.Data, true);
+                    }
                     new MessageWindow("盘点成功！", false, false, this, MessageType.Success).ShowDialog(false, true);
                 }
                 else

@@ -1590,7 +1590,7 @@ namespace NordeTec.print.utils
         /// <returns></returns>
         public static String MakeInventoryTitle(String template, inventory.model.Inventory inventory, bool isDirectly)
         {
-            template = template.Replace("#{EmployeeInfo}", "职员:" + inventory.EmployeeName).Replace("#{CreatedTime}", "录入:" + inventory.CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss")).Replace("#{OrderCode}", "单号:" + inventory.InventoryCode).Replace("#{SupplierNameWithCode}", "货主:" + inventory.SupplierName).Replace("#{SupplierMobilePhone}", "手机:" + inventory.SupplierMobilePhone).Replace("#{PrintTime}", "打印:" + (isDirectly ? inventory.CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss") : common.TimeInterval.GetInstance().CurrentTime().ToString("yyyy-MM-dd HH:mm:ss")));
+            template = template.Replace("#{EmployeeInfo}", "职员:" + XmlText(inventory.EmployeeName)).Replace("#{CreatedTime}", "录入:" + inventory.CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss")).Replace("#{OrderCode}", "单号:" + XmlText(inventory.InventoryCode)).Replace("#{SupplierNameWithCode}", "货主:" + XmlText(inventory.SupplierName)).Replace("#{SupplierMobilePhone}", "手机:" + XmlText(inventory.SupplierMobilePhone)).Replace("#{PrintTime}", "打印:" + (isDirectly ? inventory.CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss") : common.TimeInterval.GetInstance().CurrentTime().ToString("yyyy-MM-dd HH:mm:ss")));
 
             return template;
         }
@@ -1651,10 +1651,10 @@ namespace NordeTec.print.utils
 
                 productListRow += @"<TableRow>
                                 <TableCell Style='{StaticResource BorderedCell}'>
-                                    <Paragraph TextAlignment='Center'>" + inventoryProduct.SupplyBatchCode + @"</Paragraph>
+                                    <Paragraph TextAlignment='Center'>" + XmlText(inventoryProduct.SupplyBatchCode) + @"</Paragraph>
                                 </TableCell>
                                 <TableCell Style='{StaticResource BorderedCell}'>
-                                    <Paragraph TextAlignment='Center'>" + inventoryProduct.ProductName + @"</Paragraph>
+                                    <Paragraph TextAlignment='Center'>" + XmlText(inventoryProduct.ProductName) + @"</Paragraph>
                                 </TableCell>
                                 <TableCell Style='{StaticResource BorderedCell}'>
                                     <Paragraph TextAlignment='Right'>" + Convert.ToString(inventoryProduct.InventoryBefore) + inventoryProduct.Unit + @"</Paragraph>
@@ -1747,7 +1747,7 @@ namespace NordeTec.print.utils
             template = template.Replace("#{InventorySummary}", productProfitString + productFallString + " 盈亏金额:" + common.utils.MathCalculateUtil.RoundAsStringWithDecimalExactly(inventory.InventoryMoney.GetValueOrDefault(), 2));
 
             //备注及作废描述
-            return MakeBzWide(template, inventory.Description, null);
+            return MakeBzWide(template, XmlText(inventory.Description), null);
         }
 
         /// <summary>

@@ -6,6 +6,7 @@ using System.Windows.Documents;
 using System.Windows.Markup;
 using NordeTec.app;
 using NordeTec.confirm.window;
+using NordeTec.inventory.model;
 using NordeTec.noticeorder.model;
 using NordeTec.pending.model;
 using NordeTec.sale.model;
@@ -106,6 +107,15 @@ namespace NordeTec.print.utils
         {
             double height;
             Print(MakeOrder(noticeOrder, isDirectly, out height), height);
+        }
+
+        /// <summary>
+        /// 打印盘点单
+        /// </summary>
+        public static void PrintInventory(Inventory inventory, bool isDirectly)
+        {
+            double height;
+            Print(MakeInventory(inventory, isDirectly, out height), height);
         }
 
         /// <summary>

@@ -6,6 +6,7 @@ using NordeTec.common;
 using NordeTec.common.byenum;
 using NordeTec.common.cache;
 using NordeTec.common.utils;
+using NordeTec.inventory.model;
 using NordeTec.noticeorder.model;
 using NordeTec.pay.model;
 using NordeTec.pending.model;
@@ -395,6 +396,43 @@ namespace NordeTec.print.utils
                 .Replace("#{Product}", product).Replace("#{Description}", description);
             template = PrintTemplate.MakeNoticeOrderTitle(template, noticeOrder, isDirectly);
             height = PrintTemplate.SaleBaseHeight + Lines(product + description) * PrintTemplate.TableRowHeight;
+            return PrintTemplate.MakeFlowDocument(documentType, template, false);
+        }
+
+        /// <summary>
+        /// 盘点单
+        /// </summary>
+        internal static string MakeInventory(Inventory inventory, bool isDirectly, out double height)
+        {
+            string documentType = DocumentTypeEnum.PD.Code;
+            string template;
+            if (IsWide())
+            {
+                template = PrintTemplate.InventoryTemplateWide.Replace("#{TenantName}", TenantTitle(documentType));
+                template = PrintTemplate.MakeInventoryTitle(template, inventory, isDirectly);
+                template = PrintTemplate.MakeInventoryContentWide(template, inventory, 0);
+                template = PrintTemplate.MakeTenantInfoWide(template, 0);
+                height = 0;
+                return PrintTemplate.MakeFlowDocumentWide(documentType, template);
+            }
+
+            string rows = NarrowRow("品名", "盘前", "盘后", "金额");
+            foreach (InventoryItem item in inventory.ProductList)
+            {
+                rows += NarrowRow(XmlText(item.ProductName), Number(item.InventoryBefore) + item.Unit, Number(item.InventoryAfter) + item.Unit, Money(item.InventoryMoney));
+            }
+            string product = "<Table BorderBrush='#666' BorderThickness='0 1 0 0' Margin='0 5 0 0'>\n<Table.Columns><TableColumn Width='#{Cw1}'/><TableColumn Width='#{Cw2}'/><TableColumn Width='#{Cw3}'/><TableColumn Width='#{Cw4}'/></Table.Columns>\n<TableRowGroup>\n"
+                             + rows + "</TableRowGroup>\n</Table>\n";
+            // 合计与宽幅的相同 (盘盈、盘亏的件数/重量和金额，盈亏金额)，小票上各占一行
+            string summary = Paragraph(true, PrintTemplate.MakeInventoryContentWide("#{InventorySummary}", inventory, 0).Trim()
+                .Replace(" 盘亏:", "<LineBreak/>盘亏:").Replace(" 盈亏金额:", "<LineBreak/>盈亏金额:"));
+            string description = DescriptionParagraph(MakeDescription(documentType, XmlText(inventory.Description), null));
+            template = PrintTemplate.InventoryTemplate.Replace("#{TenantName}", TitleParagraph(documentType))
+                .Replace("#{Header}", "<Paragraph Margin='0 5 0 0' TextAlignment='Left'>#{SupplierNameWithCode}<LineBreak/>#{SupplierMobilePhone}<LineBreak/>#{OrderCode}<LineBreak/>#{EmployeeInfo}<LineBreak/>#{CreatedTime}<LineBreak/>#{PrintTime}</Paragraph>")
+                .Replace("#{Product}", product).Replace("#{Summary}", summary).Replace("#{Description}", description);
+            template = PrintTemplate.MakeInventoryTitle(template, inventory, isDirectly);
+            template = PrintTemplate.MakeTenantInfo(template, false);
+            height = PrintTemplate.InventoryBaseHeight + Lines(product + summary + description) * PrintTemplate.TableRowHeight;
             return PrintTemplate.MakeFlowDocument(documentType, template, false);
         }
 
