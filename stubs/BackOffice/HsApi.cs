@@ -7,10 +7,13 @@
 // delisting document) and its expenses (documents of kind "supplier-szs" with that supplyBatchId),
 // for settling it; PostHs, the settlement posted to POST /api/tenant/supply-balances with
 // documentType DXHS (fees per batch or per unit, the batch's expenses, the settled money added to
-// the supplier's balance, returned in others.accountBalance), which marks the batch settled (state
-// 2 on its delisting document and on the synced batch); Voided, called when a settlement is voided,
-// marks it unsettled again (3). Seeded documents without a createdTime are dated in the last hours
-// at start, so that they show in the client's default range (this month).
+// the supplier's balance, returned in others.accountBalance, and owed in qkMoney), which marks the
+// batch settled (state 2 on its delisting document and on the synced batch); Voided, called when a
+// document is voided: a voided settlement leaves its batch unsettled again (3), a voided delisting
+// (DXXJ) puts the batch and its products on sale again (1, handed out in the next sync); Owed, after
+// a payment or a void, sets what the supplier's settlements have been paid (qkPaidMoney). Seeded
+// documents without a createdTime are dated in the last hours at start, so that they show in the
+// client's default range (this month).
 using System.Globalization;
 using System.Text.Json.Nodes;
 using static Api;
@@ -110,25 +113,66 @@ static class HsApi
         doc["szMoney"] = szMoney;
         doc["dxMoney"] = dxMoney;
         doc["hsMoney"] = saleMoney - szMoney - dxMoney;
+        doc["qkMoney"] = saleMoney - szMoney - dxMoney;
+        doc["qkPaidMoney"] = 0;
         doc["description"] = Str(body["description"]);
         doc["productList"] = products;
         doc["szList"] = new JsonArray(szList);
         SetBatchState(shop, batchId, 2);
         doc["supplyBatchState"] = 2;
         SupplyBalancesApi.Add(shop, supplier, doc);
+        Owed(shop, Str(doc["supplierId"]));
         return Ok(doc.DeepClone(), "核算成功", new { accountBalance = SupplyBalancesApi.Balance(supplier) });
     }
 
-    /// <summary>A voided settlement (DELETE /api/tenant/supply-balances) leaves its batch delisted and unsettled again.</summary>
+    /// <summary>
+    /// A voided settlement (DELETE /api/tenant/supply-balances) leaves its batch delisted and unsettled again; a voided
+    /// delisting puts its batch and the batch's products on sale again; what the settlements were paid is set anew.
+    /// </summary>
     public static void Voided(Shop shop, JsonObject doc)
     {
-        if (Str(doc["documentType"]) == "DXHS" && Delisting(shop, Str(doc["supplyBatchId"])) != null) SetBatchState(shop, Str(doc["supplyBatchId"]), 3);
+        var batchId = Str(doc["supplyBatchId"]);
+        if (Str(doc["documentType"]) == "DXHS" && Delisting(shop, batchId) != null) SetBatchState(shop, batchId, 3);
+        if (Str(doc["documentType"]) == "DXXJ")
+        {
+            SetBatchState(shop, batchId, 1);
+            foreach (var product in shop.Lists["product"].Where(p => Str(p.Data["supplyBatchId"]) == batchId && Str(p.Data["supplyBatchState"]) != "9"))
+            {
+                product.Data["supplyBatchState"] = 1;
+                product.Touch();
+            }
+        }
+        Owed(shop, Str(doc["supplierId"]));
+    }
+
+    /// <summary>
+    /// What each settlement of the supplier that owes (qkMoney) has been paid (qkPaidMoney) by the payments not voided,
+    /// oldest first: a prepayment (GSYF) pays the settlement of its supply order's batch, a settlement payment (GSJS,
+    /// GSXDJS) the settlements naming it (jsId), a squaring slip (GSTK) those made before it.
+    /// </summary>
+    public static void Owed(Shop shop, string? supplierId)
+    {
+        var docs = shop.Doc("supply-balances").Where(d => Str(d["supplierId"]) == supplierId && Str(d["state"]) != "0").OrderBy(Ms).ToList();
+        var owing = docs.Where(d => Str(d["documentType"]) == "DXHS" && d["qkMoney"] != null).ToList();
+        foreach (var hs in owing) hs["qkPaidMoney"] = 0;
+        foreach (var pay in docs.Where(d => Str(d["documentType"]) is "GSYF" or "GSJS" or "GSXDJS" or "GSTK"))
+        {
+            var batchId = Str(docs.FirstOrDefault(d => Str(d["id"]) == Str(pay["supplyId"]))?["supplyBatchId"]);
+            var left = -SupplyBalancesApi.Effect(pay);
+            foreach (var hs in owing.Where(h => Str(pay["documentType"]) == "GSTK" ? Ms(h) < Ms(pay)
+                         : Str(h["jsId"]) == Str(pay["id"]) || batchId != null && Str(h["supplyBatchId"]) == batchId))
+            {
+                var money = Math.Max(0, Math.Min(left, (Dec(hs["qkMoney"]) ?? 0) - (Dec(hs["qkPaidMoney"]) ?? 0)));
+                hs["qkPaidMoney"] = (Dec(hs["qkPaidMoney"]) ?? 0) + money;
+                left -= money;
+            }
+        }
     }
 
     /// <summary>The batch's state on its delisting document and on the synced batch (which the expenses check).</summary>
     static void SetBatchState(Shop shop, string? batchId, int state)
     {
-        Delisting(shop, batchId)!["supplyBatchState"] = state;
+        Delisting(shop, batchId)?["supplyBatchState"] = state;
         var batch = shop.Lists["supplybatch"].FirstOrDefault(b => Str(b.Data["id"]) == batchId);
         if (batch == null) return;
         batch.Data["state"] = state;

@@ -5,8 +5,10 @@
 // document types (documentType, comma-separated codes), a pay mode among the pays (payMode) and
 // state. GET /api/tenant/sales/{id}/pay: the sales a settlement payment paid (its saleList).
 // DELETE /api/tenant/sales: voids one document (id) or several (saleList): state 0, the void code
-// (...FJ) for the types that have one, who voided it, when and why; a voided refund gives its amount
-// back to the member's balance. A document already voided answers sync.000001 with others.state 0.
+// (...FJ) for the types that have one, who voided it, when and why; the member's balance gets back
+// what the document moved: a sale's or a debt slip's (HYQK) balance and credit pays (YE/SZ), a
+// return's taken off again, a refund's amount. A document already voided answers sync.000001 with
+// others.state 0.
 // Seeded documents without a createdTime get the stand-in's start time, so they fall in the
 // client's default range (this month).
 using System.Globalization;
@@ -83,9 +85,11 @@ static class SaleDocsApi
                     d["rejectedTime"] = Now();
                     d["rejectedDescription"] = Str(body["description"]);
                     var vip = shop.Lists["vip"].FirstOrDefault(v => Str(v.Data["id"]) == Str(d["vipId"]));
-                    if (type == "HYTK" && vip != null)
+                    var onAccount = SaleEditApi.OnAccount(d["payList"] as JsonArray ?? new JsonArray());
+                    var back = type == "HYTK" ? Math.Abs(Dec(d["receivedMoney"]) ?? 0) : type is "XS" or "HYQK" ? onAccount : type == "XT" ? -onAccount : 0;
+                    if (back != 0 && vip != null)
                     {
-                        vip.Data["accountBalance"] = (Dec(vip.Data["accountBalance"]) ?? 0) + Math.Abs(Dec(d["receivedMoney"]) ?? 0);
+                        vip.Data["accountBalance"] = (Dec(vip.Data["accountBalance"]) ?? 0) + back;
                         vip.Touch();
                     }
                 }

@@ -8,7 +8,8 @@
 // the member's balance gets back the original's balance and credit pays (YE/SZ) and loses the new
 // ones; the new balance comes in others.accountBalance. A voided sale answers sync.000001 with state 0.
 // PATCH /api/tenant/sales/yh: the owners' write-off per line (lines by id; lines of an accounted
-// batch, supplyBatchState 2, are kept), the sale's preYhMoney is their sum.
+// batch, supplyBatchState 2, are kept), the sale's preYhMoney is their sum; the lines' and the
+// sale's realMoney go down by what their write-off went up.
 // A walk-in sale and a member's sale with a line of an accounted batch are seeded for each shop at
 // start (built from the shop's own products and members).
 using System.Globalization;
@@ -136,9 +137,14 @@ static class SaleEditApi
                 {
                     var line = lines.FirstOrDefault(l => Str(l?["id"]) == Str(node?["id"]));
                     if (line == null) return Fail("sale.000004", "商品不存在！");
-                    if (Str(line["supplyBatchState"]) != "2") line["preYhMoney"] = Dec(node!["preYhMoney"]) ?? 0;
+                    if (Str(line["supplyBatchState"]) == "2") continue;
+                    var yh = Dec(node!["preYhMoney"]) ?? 0;
+                    line["realMoney"] = (Dec(line["realMoney"]) ?? 0) + (Dec(line["preYhMoney"]) ?? 0) - yh;
+                    line["preYhMoney"] = yh;
                 }
-                sale["preYhMoney"] = lines.Sum(l => Dec(l?["preYhMoney"]) ?? 0);
+                var preYhMoney = lines.Sum(l => Dec(l?["preYhMoney"]) ?? 0);
+                sale["realMoney"] = (Dec(sale["realMoney"]) ?? 0) + (Dec(sale["preYhMoney"]) ?? 0) - preYhMoney;
+                sale["preYhMoney"] = preYhMoney;
                 Console.WriteLine($"[sales] {sale["saleCode"]}: owners' write-off {sale["preYhMoney"]} for {session.Shop.Username}");
                 return Ok(sale.DeepClone(), "抹零成功");
             }
@@ -196,7 +202,7 @@ static class SaleEditApi
         docs.Add(Sale("XS-S0002", member, "XJ", Line(products[0], 1, 20, 2, 2), Line(products[1], 3, 0, null, 0)));
     }
 
-    static decimal OnAccount(JsonArray pays) => pays.Where(p => Str(p?["payMode"]) is "YE" or "SZ").Sum(p => Dec(p!["money"]) ?? 0);
+    public static decimal OnAccount(JsonArray pays) => pays.Where(p => Str(p?["payMode"]) is "YE" or "SZ").Sum(p => Dec(p!["money"]) ?? 0);
 
     static decimal? Dec(JsonNode? n) =>
         decimal.TryParse(Str(n), NumberStyles.Number, CultureInfo.InvariantCulture, out var d) ? d : null;

@@ -3,7 +3,8 @@
 // the client's SupplyBalance JSON. A document's effect on its supplier's balance (accountBalance of
 // the synced supplier) is undone when it is voided; the supplier goes out again in the next sync.
 // Beyond the client's fields a payment may carry "supplyId" (the supply order it pays) and a batch
-// settlement "jsId" (the settlement that paid it).
+// settlement "jsId" (the settlement that paid it); what a batch settlement still owes is its qkMoney
+// less its qkPaidMoney (HsApi.Owed), set anew after a squaring slip or a void.
 using System.Globalization;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Mvc;
@@ -118,6 +119,7 @@ static class SupplyBalancesApi
                 doc["description"] = Str(body["description"]);
                 if (Effect(doc) == 0) return Fail("supply_balance.000004", "货款余额为0  无需平账！");
                 Add(shop, supplier, doc);
+                HsApi.Owed(shop, Str(doc["supplierId"]));
                 return Ok(doc.DeepClone(), "平账成功", new { accountBalance = Balance(supplier) });
             }
         });
