@@ -3,7 +3,10 @@
 // waiting) and hands the order out again in the next sync; GET /api/tenant/notice-orders/web gives
 // one page of them, newest first, created between st and et (ms timestamps), each with its
 // productList and its member's code, name and phone, and their count in total when the request
-// asks for it with its "...-Query-Count: 1" header.
+// asks for it with its "...-Query-Count: 1" header. A PATCH without a state is refused.
+// POST /stub/notice-orders?openId=...: the stand-in's own path for trying a push; it stores the
+// orders of a push message ({"noticeorder": [...]}) as new waiting orders (state 2) of the shop whose
+// openId is the push topic, handed out in the next sync.
 using System.Text.Json.Nodes;
 using static Api;
 
@@ -18,9 +21,28 @@ static class NoticeOrdersApi
                 if (db.SessionOf(req) is not { } session) return SessionTimeout();
                 var order = session.Shop.Lists["noticeorder"].FirstOrDefault(o => Str(o.Data["id"]) == Str(body["id"]));
                 if (order == null) return Fail("notice_order.000001", "订单不存在！");
+                if (body["state"] == null) return Fail("notice_order.000002", "订单状态不能为空！");
                 order.Data["state"] = body["state"]?.DeepClone();
                 order.Touch();
                 Console.WriteLine($"[notice-orders] {Str(order.Data["orderCode"])}: state {Str(order.Data["state"])}");
+                return Ok(null);
+            }
+        });
+
+        app.MapPost("/stub/notice-orders", (string? openId, JsonObject body) =>
+        {
+            lock (db)
+            {
+                var shop = db.Shops.FirstOrDefault(s => s.OpenId == openId);
+                if (shop == null) return Fail("login.000001", "账号不存在！");
+                foreach (var node in body["noticeorder"] as JsonArray ?? new JsonArray())
+                {
+                    var order = (JsonObject)node!.DeepClone();
+                    order["state"] = 2;
+                    order["createdTimestamp"] ??= Store.Ms();
+                    shop.Lists["noticeorder"].Add(new Item { Data = order });
+                    Console.WriteLine($"[notice-orders] {Str(order["orderCode"])} stored for {shop.Username}");
+                }
                 return Ok(null);
             }
         });

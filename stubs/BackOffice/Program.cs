@@ -4,7 +4,8 @@
 // others, statistics, total}. Data live in memory, seeded from seed.json beside the program; it
 // listens where appsettings.json's "Urls" says (http://127.0.0.1:5080). Captcha codes are printed
 // to the console instead of being texted. Its own helper paths are under /stub: the phone's scan
-// of a login QR code (POST /stub/qrcode/scan) and a plain reset-password page. The documents of
+// of a login QR code (POST /stub/qrcode/scan), a plain reset-password page and a new web order
+// (POST /stub/notice-orders, NoticeOrdersApi.cs). The documents of
 // each area (sales, supplier documents, ...) are answered from files of their own beside this one.
 using System.Security.Cryptography;
 using System.Text.Encodings.Web;
@@ -22,6 +23,21 @@ app.Use(async (ctx, next) =>
 {
     await next();
     Console.WriteLine($"{DateTime.Now:HH:mm:ss} {ctx.Request.Method} {ctx.Request.Path}{ctx.Request.QueryString} -> {ctx.Response.StatusCode}");
+});
+
+// Below the lowest client version (setting MinClientVersion, unset by default; the client sends its
+// version in the "v" header, P258) the logins that look for it answer upgrade.000000 with an appPath
+// on this stand-in, so the client's upgrade prompt (LoginWindow.DealUpgrade) can be tried.
+string[] upgradePaths = ["/api/tenant/client/captcha/login", "/api/tenant/client/login", "/api/tenant/client/employee/login",
+    "/api/tenant/login/qrcode", "/api/tenant/qrcode/login/check"];
+app.Use(async (ctx, next) =>
+{
+    var version = new string(ctx.Request.Headers["v"].ToString().Where(char.IsDigit).ToArray());
+    if (int.TryParse(builder.Configuration["MinClientVersion"], out var min) && upgradePaths.Contains(ctx.Request.Path.Value)
+        && !(int.TryParse(version, out var v) && v >= min))
+        await Reply("upgrade.000000", "发现新版本，请升级！", null, new { appPath = $"{ctx.Request.Scheme}://{ctx.Request.Host}/" }).ExecuteAsync(ctx);
+    else
+        await next();
 });
 
 // ---- captcha ----
