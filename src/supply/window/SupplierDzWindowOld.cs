@@ -110,7 +110,13 @@ namespace NordeTec.supply.window
         }
 
         /// <summary>
-        /// 货主的全部单据 (不分页，按时间先后)；没有打印机、请求失败或没有单据时为 null
+        /// 对账单打印的单据类型：批次单和结算、选单结算、预付、平账 (上架单、下架单不打印)
+        /// </summary>
+        private static readonly string DzDocumentTypes = string.Join(",", DocumentTypeEnum.DXHS_CODE, DocumentTypeEnum.GSJS_CODE,
+            DocumentTypeEnum.GSXDJS_CODE, DocumentTypeEnum.GSYF_CODE, DocumentTypeEnum.GSTK_CODE);
+
+        /// <summary>
+        /// 货主对账单打印的单据 (不分页，按时间先后)；没有打印机、请求失败或没有单据时为 null
         /// </summary>
         private async Task<List<SupplyBalance>> RetrieveForPrint(string query)
         {
@@ -118,7 +124,7 @@ namespace NordeTec.supply.window
             try
             {
                 LoadingWindow.Current.Show(this);
-                var url = "/tenant/supply-balances?sortType=asc&supplierId=" + SelectedSupplier.Id + query;
+                var url = "/tenant/supply-balances?sortType=asc&supplierId=" + SelectedSupplier.Id + query + "&documentTypes=" + DzDocumentTypes;
                 var result = await Task.Run(() => ByHttpClient.Get<List<SupplyBalance>>(url));
                 LoadingWindow.Current.Hide();
                 if (result.Code != "1")
