@@ -122,7 +122,7 @@ namespace NordeTec.supply.window {
         private void DoPrint(object sender, RoutedEventArgs e) {
             if (_supplyBalance == null) return;
             if (!PrintUtils.CanPrint(this)) return;
-            PrintUtils.PrintSupplierJs(_supplyBalance,SupplierService.SelectAccountBalance(_supplyBalance.SupplierId));
+            PrintUtils.PrintSupplierJs(_supplyBalance,SupplierService.SelectAccountBalance(_supplyBalance.SupplierId), false);
         }
 
         /// <summary>
