@@ -194,10 +194,10 @@ namespace NordeTec.Tests
         [Fact]
         public void SupplierStatementHoldsItsDocumentsAndTheBalance()
         {
-            var supplier = new Supplier { SupplierName = "李四", AccountBalance = 300, TimeAccountBalance = 300 };
+            var supplier = new Supplier { SupplierName = "李&四", AccountBalance = 300, TimeAccountBalance = 300 };
             var documents = new List<SupplyBalance>
             {
-                new SupplyBalance { DocumentType = "DXHS", SupplyBatchCode = "001-002", CarNo = "京A", CreatedTime = Recorded, SaleMoney = 500, HsMoney = 500, BalanceAfter = 500 },
+                new SupplyBalance { DocumentType = "DXHS", SupplyBatchCode = "001-002", CarNo = "京A<1>", CreatedTime = Recorded, SaleMoney = 500, HsMoney = 500, BalanceAfter = 500 },
                 new SupplyBalance { DocumentType = "GSJS", CreatedTime = Recorded.AddDays(1), PayModes = "XJ", PayMoney = 200, BalanceBefore = 500 }
             };
             var summary = new DzSummaryInfo { Count = 2, SaleMoney = 500, HsMoney = 500 };
@@ -209,10 +209,11 @@ namespace NordeTec.Tests
             string wide = PrintUtils.MakeSupplierDz(wideTemplate, docHeight, out double height);
 
             Assert.Equal(docHeight, height);
+            Assert.Contains("ColumnWidth='509' FontSize='11'", wide);
             foreach (string xaml in new[] { narrow, wide })
             {
                 Assert.DoesNotContain("#{", xaml);
-                ContainsAll(XDocument.Parse(xaml).Root.Value, "鲜果行(对账)", "李四", "001-002", "500.00", "现金", "200.00", "货款:300.00");
+                ContainsAll(XDocument.Parse(xaml).Root.Value, "鲜果行(对账)", "李&四", "001-002", "京A<1>", "500.00", "现金", "200.00", "货款:300.00");
             }
         }
 
@@ -234,8 +235,9 @@ namespace NordeTec.Tests
             Assert.Equal(850, summary.HsMoney);
             Assert.Equal(250, summary.QkMoney);
             PrintConfig.Set("print_wide_size", "");
-            string text = XDocument.Parse(PrintUtils.MakeSupplierDz(PrintUtilsSupplierDz.MakeSqzd(documents, supplier, summary), 0, out _)).Root.Value;
-            ContainsAll(text, "鲜果行(货主账单)", "单数:3", "应结货款:250.00");
+            string xaml = PrintUtils.MakeSupplierDz(PrintUtilsSupplierDz.MakeSqzd(documents, supplier, summary), 0, out _);
+            ContainsAll(XDocument.Parse(xaml).Root.Value, "鲜果行(货主账单)", "单数:3", "应结货款:250.00");
+            Assert.Contains("<Run FontSize='25'>250.00</Run>", xaml);
         }
 
         [Fact]

@@ -407,13 +407,14 @@ namespace NordeTec.print.utils
             if (IsWide())
             {
                 height = docHeight;
-                return PrintTemplate.MakeFlowDocumentWide(DocumentTypeEnum.DXHS.Code, template);
+                return PrintTemplate.MakeFlowDocumentWideWithDz(DocumentTypeEnum.DXHS.Code, template);
             }
             height = Lines(template) * PrintTemplate.TableRowHeight;
-            return PrintTemplate.MakeFlowDocument(DocumentTypeEnum.DXHS.Code, template, false);
+            // 货主账单的应结货款用大字体
+            return PrintTemplate.MakeFlowDocument(DocumentTypeEnum.DXHS.Code, template, true);
         }
 
-        private static string XmlText(object value)
+        internal static string XmlText(object value)
         {
             return SecurityElement.Escape(Convert.ToString(value));
         }

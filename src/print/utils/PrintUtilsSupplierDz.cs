@@ -18,8 +18,8 @@ namespace NordeTec.print.utils
     {
         /// <summary>
         /// Narrow receipt template. #{TenantName}, #{Header} and #{Content} are replaced by plain
-        /// string substitution, so inserted values are not XML-escaped; a name containing &lt; or
-        /// &amp; would break parsing of the FlowDocument.
+        /// string substitution; names and codes are escaped with PrintUtils.XmlText before they
+        /// are inserted.
         /// </summary>
         private static string Template = @"<FlowDocument xmlns='http://schemas.microsoft.com/winfx/2006/xaml/presentation'
               FontFamily='宋体' FontSize='#{FontSize}' ColumnWidth='#{ColumnWidth}'
@@ -146,15 +146,15 @@ namespace NordeTec.print.utils
 
             string tenantName = string.IsNullOrWhiteSpace(TenantInfoCache.TenantInfo.TenantName)
               ? "未设置店铺名称"
-               : TenantInfoCache.TenantInfo.TenantName;
+               : PrintUtils.XmlText(TenantInfoCache.TenantInfo.TenantName);
             template = template.Replace("#{TenantName}",
                 "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + tenantName + "(结算-批次单明细)</Paragraph>");
 
             string title = "<Paragraph Margin='0 5 0 0' TextAlignment='Left'>" +
                            "时间:" +
                            supplyBalance.RecordedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss") + "<LineBreak/>" +
-                           "结算单号:" + supplyBalance.BalanceCode + "<LineBreak/>" +
-                           "货主:" + supplyBalance.SupplierName
+                           "结算单号:" + PrintUtils.XmlText(supplyBalance.BalanceCode) + "<LineBreak/>" +
+                           "货主:" + PrintUtils.XmlText(supplyBalance.SupplierName)
                            + "</Paragraph>";
             template = template.Replace("#{Header}", title);
 
@@ -192,12 +192,12 @@ namespace NordeTec.print.utils
 
             string tenantName = string.IsNullOrWhiteSpace(TenantInfoCache.TenantInfo.TenantName)
                ? "未设置店铺名称"
-                : TenantInfoCache.TenantInfo.TenantName;
+                : PrintUtils.XmlText(TenantInfoCache.TenantInfo.TenantName);
             template = template.Replace("#{TenantName}",
                 "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + tenantName + "(对账)</Paragraph>");
 
             string title = "<Paragraph Margin='0 5 0 0' TextAlignment='Left'>" +
-                           "货主:" + supplier.SupplierName + "<LineBreak/>" +
+                           "货主:" + PrintUtils.XmlText(supplier.SupplierName) + "<LineBreak/>" +
                            "货款:" + supplier.TimeAccountBalance.GetValueOrDefault().RoundAsStringWithDecimalExactly(2);
             // The overall balance is printed only when it differs from the balance for the
             // selected period, so the header doesn't show the same number twice.
@@ -236,12 +236,12 @@ namespace NordeTec.print.utils
 
             string tenantName = string.IsNullOrWhiteSpace(TenantInfoCache.TenantInfo.TenantName)
                 ? "未设置店铺名称"
-                : TenantInfoCache.TenantInfo.TenantName;
+                : PrintUtils.XmlText(TenantInfoCache.TenantInfo.TenantName);
             template = template.Replace("#{TenantName}",
                 "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + tenantName + "(全部账单)</Paragraph>");
 
             string title = "<Paragraph Margin='0 5 0 0' TextAlignment='Left'>" +
-                           "货主:" + supplier.SupplierName + "<LineBreak/>" +
+                           "货主:" + PrintUtils.XmlText(supplier.SupplierName) + "<LineBreak/>" +
                            "开始时间:" + supplyBalanceList[0].CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss") + "<LineBreak/>" +
                            "结束时间:" + supplyBalanceList[supplyBalanceList.Count - 1].CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss")
                            + "</Paragraph>";
@@ -269,12 +269,12 @@ namespace NordeTec.print.utils
 
             string tenantName = string.IsNullOrWhiteSpace(TenantInfoCache.TenantInfo.TenantName)
                 ? "未设置店铺名称"
-                : TenantInfoCache.TenantInfo.TenantName;
+                : PrintUtils.XmlText(TenantInfoCache.TenantInfo.TenantName);
             template = template.Replace("#{TenantName}",
                 "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + tenantName + "(货主账单)</Paragraph>");
 
             string title = "<Paragraph Margin='0 5 0 0' TextAlignment='Left'>" +
-                           "货主:" + supplier.SupplierName + "<LineBreak/>" +
+                           "货主:" + PrintUtils.XmlText(supplier.SupplierName) + "<LineBreak/>" +
                            "开始时间:" + supplyBalanceList[0].CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss") + "<LineBreak/>" +
                            "结束时间:" + supplyBalanceList[supplyBalanceList.Count - 1].CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss") + "<LineBreak/>" +
                            "打印时间:" + NordeTec.common.TimeInterval.GetInstance().CurrentTime().ToString("yyyy-MM-dd HH:mm:ss")
@@ -357,7 +357,7 @@ namespace NordeTec.print.utils
                     pInnner += @"<TableRow>
                                 <TableCell></TableCell>
                                 <TableCell ColumnSpan='3'>
-                                    <Paragraph>" + supplyBalance.ZFFS + @":</Paragraph>
+                                    <Paragraph>" + PrintUtils.XmlText(supplyBalance.ZFFS) + @":</Paragraph>
                                 </TableCell>
                                 <TableCell ColumnSpan='4'>
                                     <Paragraph TextAlignment='Right'>"
@@ -400,8 +400,8 @@ namespace NordeTec.print.utils
                             </TableRow>
                             <TableRow>
                                 <TableCell ColumnSpan='8'>
-                                    <Paragraph TextAlignment='Left' >批次:" + supplyBalance.SupplyBatchCode +
-                    " 车号:" + coverCarNo + @"</Paragraph>
+                                    <Paragraph TextAlignment='Left' >批次:" + PrintUtils.XmlText(supplyBalance.SupplyBatchCode) +
+                    " 车号:" + PrintUtils.XmlText(coverCarNo) + @"</Paragraph>
                                 </TableCell>
                             </TableRow>
 ";
@@ -488,11 +488,11 @@ namespace NordeTec.print.utils
                     {
                         if (num1 == 0)
                         {
-                            productsNames += p.ProductName + ":" + p.SaleMoney.GetValueOrDefault().RoundAsStringWithDecimalExactly(2);
+                            productsNames += PrintUtils.XmlText(p.ProductName) + ":" + p.SaleMoney.GetValueOrDefault().RoundAsStringWithDecimalExactly(2);
                         }
                         else
                         {
-                            productsNames += "<LineBreak/>" + p.ProductName + ":" + p.SaleMoney.GetValueOrDefault().RoundAsStringWithDecimalExactly(2);
+                            productsNames += "<LineBreak/>" + PrintUtils.XmlText(p.ProductName) + ":" + p.SaleMoney.GetValueOrDefault().RoundAsStringWithDecimalExactly(2);
                         }
                         num1++;
                     }
@@ -538,11 +538,11 @@ namespace NordeTec.print.utils
                         {
                             if (num1 == 0)
                             {
-                                productsNames += p.ProductName + ":" + p.DxMoney.GetValueOrDefault().RoundAsStringWithDecimalExactly(2);
+                                productsNames += PrintUtils.XmlText(p.ProductName) + ":" + p.DxMoney.GetValueOrDefault().RoundAsStringWithDecimalExactly(2);
                             }
                             else
                             {
-                                productsNames += "<LineBreak/>" + p.ProductName + ":" + p.DxMoney.GetValueOrDefault().RoundAsStringWithDecimalExactly(2);
+                                productsNames += "<LineBreak/>" + PrintUtils.XmlText(p.ProductName) + ":" + p.DxMoney.GetValueOrDefault().RoundAsStringWithDecimalExactly(2);
                             }
                             num1++;
                         }
@@ -587,11 +587,11 @@ namespace NordeTec.print.utils
                     {
                         if (num1 == 0)
                         {
-                            productsNames += p.SzTypeName + ":" + p.PayMoney.GetValueOrDefault().RoundAsStringWithDecimalExactly(2);
+                            productsNames += PrintUtils.XmlText(p.SzTypeName) + ":" + p.PayMoney.GetValueOrDefault().RoundAsStringWithDecimalExactly(2);
                         }
                         else
                         {
-                            productsNames += "<LineBreak/>" + p.SzTypeName + ":" + p.PayMoney.GetValueOrDefault().RoundAsStringWithDecimalExactly(2);
+                            productsNames += "<LineBreak/>" + PrintUtils.XmlText(p.SzTypeName) + ":" + p.PayMoney.GetValueOrDefault().RoundAsStringWithDecimalExactly(2);
                         }
                         num1++;
                     }
@@ -620,7 +620,7 @@ namespace NordeTec.print.utils
 
             string tenantName = string.IsNullOrWhiteSpace(TenantInfoCache.TenantInfo.TenantName)
               ? "未设置店铺名称"
-               : TenantInfoCache.TenantInfo.TenantName;
+               : PrintUtils.XmlText(TenantInfoCache.TenantInfo.TenantName);
 
             string totalAccountBalance = "   货款:" + supplier.TimeAccountBalance.GetValueOrDefault()
                    .RoundAsStringWithDecimalExactly(2);
@@ -657,7 +657,7 @@ namespace NordeTec.print.utils
                 column8 = "60";
             }
             template = template.Replace("#{TenantName}", tenantName + "(对账)")
-                .Replace("#{SupplierName}", "货主:" + supplier.SupplierName + totalAccountBalance)
+                .Replace("#{SupplierName}", "货主:" + PrintUtils.XmlText(supplier.SupplierName) + totalAccountBalance)
                  .Replace("#{StartTime}", "开始时间:" + supplyBalanceList[0].CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss"))
                   .Replace("#{EndTime}", "结束时间:" + supplyBalanceList[supplyBalanceList.Count - 1].CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss"))
                   .Replace("#{PrintTime}", "打印时间:" + NordeTec.common.TimeInterval.GetInstance().CurrentTime().ToString("yyyy-MM-dd HH:mm:ss"))
@@ -750,7 +750,7 @@ namespace NordeTec.print.utils
 
             string tenantName = string.IsNullOrWhiteSpace(TenantInfoCache.TenantInfo.TenantName)
               ? "未设置店铺名称"
-               : TenantInfoCache.TenantInfo.TenantName;
+               : PrintUtils.XmlText(TenantInfoCache.TenantInfo.TenantName);
 
             // Six fixed widths plus Auto give the seven columns of the settlement detail header
             // and its rows.
@@ -772,7 +772,7 @@ namespace NordeTec.print.utils
 
 
             template = template.Replace("#{TenantName}", tenantName + "(结算-批次单明细)")
-                .Replace("#{SupplierName}", "结算编号:" + supplyPay.BalanceCode + "   货主:" + supplyPay.SupplierName)
+                .Replace("#{SupplierName}", "结算编号:" + PrintUtils.XmlText(supplyPay.BalanceCode) + "   货主:" + PrintUtils.XmlText(supplyPay.SupplierName))
                  .Replace("#{StartTime}",
                   "开始时间:" + supplyBalanceList[0].CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss"))
                   .Replace("#{EndTime}",
@@ -855,7 +855,7 @@ namespace NordeTec.print.utils
 
             string tenantName = string.IsNullOrWhiteSpace(TenantInfoCache.TenantInfo.TenantName)
                 ? "未设置店铺名称"
-                : TenantInfoCache.TenantInfo.TenantName;
+                : PrintUtils.XmlText(TenantInfoCache.TenantInfo.TenantName);
 
             string column1 = "60";
             string column2 = "80";
@@ -878,7 +878,7 @@ namespace NordeTec.print.utils
                 column8 = "60";
             }
             template = template.Replace("#{TenantName}", tenantName + "(全部账单)")
-                .Replace("#{SupplierName}", "货主:" + supplier.SupplierName)
+                .Replace("#{SupplierName}", "货主:" + PrintUtils.XmlText(supplier.SupplierName))
                  .Replace("#{StartTime}",
                  "开始时间:" + supplyBalanceList[0].CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss"))
                   .Replace("#{EndTime}",
@@ -969,7 +969,7 @@ namespace NordeTec.print.utils
 
             string tenantName = string.IsNullOrWhiteSpace(TenantInfoCache.TenantInfo.TenantName)
                ? "未设置店铺名称"
-                : TenantInfoCache.TenantInfo.TenantName;
+                : PrintUtils.XmlText(TenantInfoCache.TenantInfo.TenantName);
 
 
             // Seven fixed widths plus Auto give the eight cells of the payable-bill rows.
@@ -992,7 +992,7 @@ namespace NordeTec.print.utils
                 column7 = "65";
             }
             template = template.Replace("#{TenantName}", tenantName + "(货主账单)")
-                .Replace("#{SupplierName}", "货主:" + supplier.SupplierName)
+                .Replace("#{SupplierName}", "货主:" + PrintUtils.XmlText(supplier.SupplierName))
                  .Replace("#{StartTime}",
                  "开始时间:" + supplyBalanceList[0].CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss"))
                   .Replace("#{EndTime}",
@@ -1099,7 +1099,7 @@ namespace NordeTec.print.utils
                                 </TableCell>
                                 <TableCell Style='{StaticResource BorderedCell}'>
                                     <Paragraph TextAlignment='Center' FontSize='#{FontSize}'>"
-                + supplyBalance.SupplyBatchCode + "<LineBreak/>" + supplyBalance.CarNo + @"</Paragraph>
+                + PrintUtils.XmlText(supplyBalance.SupplyBatchCode) + "<LineBreak/>" + PrintUtils.XmlText(supplyBalance.CarNo) + @"</Paragraph>
                                 </TableCell>
                                 <TableCell Style='{StaticResource BorderedCell}'>
                                     <Paragraph TextAlignment='Right'>" + supplyBalance.SaleMoney.GetValueOrDefault().RoundAsStringWithDecimalExactly(2) + @"</Paragraph>
@@ -1172,7 +1172,7 @@ namespace NordeTec.print.utils
                                     <Paragraph TextAlignment='Center'></Paragraph>
                                 </TableCell>
                                 <TableCell Style='{StaticResource BorderedCell}'>
-                                    <Paragraph TextAlignment='Center'>" + p.ProductName + @"</Paragraph>
+                                    <Paragraph TextAlignment='Center'>" + PrintUtils.XmlText(p.ProductName) + @"</Paragraph>
                                 </TableCell>
                                 <TableCell Style='{StaticResource BorderedCell}'>
                                     <Paragraph TextAlignment='Right'>" + p.SaleMoney.GetValueOrDefault().RoundAsStringWithDecimalExactly(2) + @"</Paragraph>
