@@ -70,9 +70,8 @@ namespace NordeTec.Tests
             string[] texts = NarrowAndWide(() => PrintUtils.MakeSale(sale, -30.5m, out _));
             foreach (string text in texts)
             {
-                ContainsAll(text, "鲜果行(销售单)", "XS-001", "苹果&梨", "西瓜", "100.50", "金额:130.50", "现金:100.00", "赊账:30.50", "010-1234", "一号&二号市场");
+                ContainsAll(text, "鲜果行(销售单)", "XS-001", "苹果&梨", "西瓜", "100.50", "金额:130.50", "现金:100.00", "赊账:30.50", "余额:-30.50", "010-1234", "一号&二号市场");
             }
-            Assert.Contains("余额:-30.50", texts[0]);
         }
 
         [Fact]
@@ -83,9 +82,12 @@ namespace NordeTec.Tests
                 DocumentType = "HYTK", SaleCode = "HT-001", VipName = "王五", VipMobilePhone = "13900000000", RecordedTime = Recorded, ReceivedMoney = -50,
                 PayList = new List<Pay> { new Pay { PayMode = "WZF", Money = -50 } }
             };
+            PrintConfig.Set("print_tenant_telephone", "");
+            PrintConfig.Set("print_tenant_mobile_phone", "1");
             foreach (string text in NarrowAndWide(() => PrintUtils.MakeVipJs(sale, 20, false, out _)))
             {
-                ContainsAll(text, "鲜果行(退款单)", "客户:王五", "13900000000", "50.00", "伍拾元整", "微支付");
+                ContainsAll(text, "鲜果行(退款单)", "客户:王五", "13900000000", "50.00", "伍拾元整", "微支付", "手机:13800000000");
+                Assert.DoesNotContain("010-1234", text);
             }
         }
 
@@ -94,13 +96,13 @@ namespace NordeTec.Tests
         {
             var pendingSale = new PendingSale
             {
-                DocumentType = "GD", SaleCode = "GD-001", VipName = "王五", CreatedTime = Recorded, SaleMoney = 45,
+                DocumentType = "GD", SaleCode = "GD-001", VipName = "王五", CreatedTime = Recorded, SaleMoney = 45, PreYhMoney = 5,
                 ProductList = new List<PendingSaleProduct> { new PendingSaleProduct { ProductName = "香蕉", SupplierName = "李四", ProductCount = 3, ProductPrice = 15, SaleMoney = 45 } }
             };
             string[] texts = NarrowAndWide(() => PrintUtils.MakePendingSale(pendingSale, true, out _));
             foreach (string text in texts)
             {
-                ContainsAll(text, "鲜果行(挂单)", "GD-001", "香蕉", "15.00", "金额:45.00", "李四", "2024-05-06 07:08:09");
+                ContainsAll(text, "鲜果行(挂单)", "GD-001", "香蕉", "15.00", "金额:45.00", "优惠:5.00", "李四", "2024-05-06 07:08:09");
             }
         }
 

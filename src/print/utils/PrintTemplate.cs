@@ -1268,7 +1268,10 @@ namespace NordeTec.print.utils
 
         public static String MakeTenantInfoWide(String template, double width)
         {
-            return template.Replace("#{TenantAddress}", XmlText(common.cache.TenantInfoCache.TenantInfo.Address)).Replace("#{TenantPhone}", XmlText(common.cache.TenantInfoCache.TenantInfo.TelPhone));
+            tenant.model.TenantInfo tenantInfo = common.cache.TenantInfoCache.TenantInfo;
+            //按打印设置打印地址、手机号、电话
+            String phones = String.Join("  ", new[] { PrintConfig.IsPrintItem("print_tenant_mobile_phone") ? "手机:" + XmlText(tenantInfo.MobilePhone) : null, PrintConfig.IsPrintItem("print_tenant_telephone") ? "电话:" + XmlText(tenantInfo.TelPhone) : null }.Where(p => p != null));
+            return template.Replace("地址:#{TenantAddress}", PrintConfig.IsPrintItem("print_tenant_address") ? "地址:" + XmlText(tenantInfo.Address) : "").Replace("电话:#{TenantPhone}", phones);
         }
 
         /// <summary>
@@ -1937,7 +1940,6 @@ namespace NordeTec.print.utils
         public static String MakeTenantInfoForSupplyBalanceWide(String template, out double docHeight)
         {
             docHeight = 0d;
-            tenant.model.TenantInfo tenantInfo = common.cache.TenantInfoCache.TenantInfo;
             String tenantInfoRow = @"    <Table FontSize='#{HeaderFontSize}' Margin='0 0 0 0' Padding='0 2 0 0'>
         <Table.Columns>
             <TableColumn Width='#{BottomColumn1Width}' />
@@ -1955,8 +1957,7 @@ namespace NordeTec.print.utils
         </TableRowGroup>
     </Table>
 ";
-            tenantInfoRow = tenantInfoRow.Replace("#{TenantAddress}", XmlText(tenantInfo.Address)).Replace("#{TenantPhone}", XmlText(tenantInfo.TelPhone));
-            return template.Replace("#{TenantInfoRow}", tenantInfoRow);
+            return MakeTenantInfoWide(template.Replace("#{TenantInfoRow}", tenantInfoRow), 0);
         }
 
         /// <summary>

@@ -92,7 +92,7 @@ namespace NordeTec.print.utils
             if (IsWide())
             {
                 template = PrintTemplate.SaleTemplateWide.Replace("#{TenantName}", TenantTitle(documentType))
-                    .Replace("#{SupplierInfo}", "货主:" + XmlText(sale.SupplierName)).Replace("#{VipInfo}", "客户:" + XmlText(sale.VipName))
+                    .Replace("#{SupplierInfo}", "货主:" + XmlText(sale.SupplierName)).Replace("#{VipInfo}", "客户:" + XmlText(sale.VipName) + (string.IsNullOrWhiteSpace(sale.VipCode) || sale.VipCode == "0000" ? "" : "   余额:" + Money(accountBalance)))
                     .Replace("#{CreatedTime}", "录入:" + Time(sale.RecordedTime)).Replace("#{EmployeeInfo}", "职员:" + XmlText(sale.EmployeeName))
                     .Replace("#{OrderCode}", "单号:" + XmlText(sale.SaleCode)).Replace("#{PrintTime}", "打印:" + printTime);
                 productInfo.ZfBzInfo = new ZfBzInfo { Summary = string.Join("  ", summary.Where(line => line != null)), Bz = XmlText(sale.Description), ZfBz = zfBz };
@@ -132,7 +132,8 @@ namespace NordeTec.print.utils
                 count += pendingSaleProduct.ProductCount.GetValueOrDefault();
                 weight += pendingSaleProduct.ProductWeight.GetValueOrDefault();
             }
-            var summary = new[] { count == 0 ? null : "件数:" + Number(count), weight == 0 ? null : "重量:" + Number(weight) + TenantConfig.GetProductWeightUnit(), "金额:" + Money(pendingSale.SaleMoney) };
+            var summary = new[] { count == 0 ? null : "件数:" + Number(count), weight == 0 ? null : "重量:" + Number(weight) + TenantConfig.GetProductWeightUnit(), "金额:" + Money(pendingSale.SaleMoney),
+                pendingSale.PreYhMoney.GetValueOrDefault() == 0 ? null : "优惠:" + Money(pendingSale.PreYhMoney) };
 
             string template;
             if (IsWide())
