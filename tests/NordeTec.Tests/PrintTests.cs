@@ -71,9 +71,8 @@ namespace NordeTec.Tests
             string[] texts = NarrowAndWide(() => PrintUtils.MakeSale(sale, -30.5m, out _));
             foreach (string text in texts)
             {
-                ContainsAll(text, "鲜果行(销售单)", "XS-001", "苹果&梨", "西瓜", "100.50", "金额:130.50", "现金:100.00", "赊账:30.50", "010-1234", "一号&二号市场");
+                ContainsAll(text, "鲜果行(销售单)", "XS-001", "苹果&梨", "西瓜", "100.50", "金额:130.50", "现金:100.00", "赊账:30.50", "余额:-30.50", "010-1234", "一号&二号市场");
             }
-            Assert.Contains("余额:-30.50", texts[0]);
         }
 
         [Fact]
@@ -84,9 +83,12 @@ namespace NordeTec.Tests
                 DocumentType = "HYTK", SaleCode = "HT-001", VipName = "王五", VipMobilePhone = "13900000000", RecordedTime = Recorded, ReceivedMoney = -50,
                 PayList = new List<Pay> { new Pay { PayMode = "WZF", Money = -50 } }
             };
+            PrintConfig.Set("print_tenant_telephone", "");
+            PrintConfig.Set("print_tenant_mobile_phone", "1");
             foreach (string text in NarrowAndWide(() => PrintUtils.MakeVipJs(sale, 20, false, out _)))
             {
-                ContainsAll(text, "鲜果行(退款单)", "客户:王五", "13900000000", "50.00", "伍拾元整", "微支付");
+                ContainsAll(text, "鲜果行(退款单)", "客户:王五", "13900000000", "50.00", "伍拾元整", "微支付", "手机:13800000000");
+                Assert.DoesNotContain("010-1234", text);
             }
         }
 
@@ -95,13 +97,13 @@ namespace NordeTec.Tests
         {
             var pendingSale = new PendingSale
             {
-                DocumentType = "GD", SaleCode = "GD-001", VipName = "王五", CreatedTime = Recorded, SaleMoney = 45,
+                DocumentType = "GD", SaleCode = "GD-001", VipName = "王五", CreatedTime = Recorded, SaleMoney = 45, PreYhMoney = 5,
                 ProductList = new List<PendingSaleProduct> { new PendingSaleProduct { ProductName = "香蕉", SupplierName = "李四", ProductCount = 3, ProductPrice = 15, SaleMoney = 45 } }
             };
             string[] texts = NarrowAndWide(() => PrintUtils.MakePendingSale(pendingSale, true, out _));
             foreach (string text in texts)
             {
-                ContainsAll(text, "鲜果行(挂单)", "GD-001", "香蕉", "15.00", "金额:45.00", "李四", "2024-05-06 07:08:09");
+                ContainsAll(text, "鲜果行(挂单)", "GD-001", "香蕉", "15.00", "金额:45.00", "优惠:5.00", "李四", "2024-05-06 07:08:09");
             }
         }
 
@@ -214,10 +216,10 @@ namespace NordeTec.Tests
         [Fact]
         public void SupplierStatementHoldsItsDocumentsAndTheBalance()
         {
-            var supplier = new Supplier { SupplierName = "李四", AccountBalance = 300, TimeAccountBalance = 300 };
+            var supplier = new Supplier { SupplierName = "李&四", AccountBalance = 300, TimeAccountBalance = 300 };
             var documents = new List<SupplyBalance>
             {
-                new SupplyBalance { DocumentType = "DXHS", SupplyBatchCode = "001-002", CarNo = "京A", CreatedTime = Recorded, SaleMoney = 500, HsMoney = 500, BalanceAfter = 500 },
+                new SupplyBalance { DocumentType = "DXHS", SupplyBatchCode = "001-002", CarNo = "京A<1>", CreatedTime = Recorded, SaleMoney = 500, HsMoney = 500, BalanceAfter = 500 },
                 new SupplyBalance { DocumentType = "GSJS", CreatedTime = Recorded.AddDays(1), PayModes = "XJ", PayMoney = 200, BalanceBefore = 500 }
             };
             var summary = new DzSummaryInfo { Count = 2, SaleMoney = 500, HsMoney = 500 };
@@ -229,10 +231,11 @@ namespace NordeTec.Tests
             string wide = PrintUtils.MakeSupplierDz(wideTemplate, docHeight, out double height);
 
             Assert.Equal(docHeight, height);
+            Assert.Contains("ColumnWidth='509' FontSize='11'", wide);
             foreach (string xaml in new[] { narrow, wide })
             {
                 Assert.DoesNotContain("#{", xaml);
-                ContainsAll(XDocument.Parse(xaml).Root.Value, "鲜果行(对账)", "李四", "001-002", "500.00", "现金", "200.00", "货款:300.00");
+                ContainsAll(XDocument.Parse(xaml).Root.Value, "鲜果行(对账)", "李&四", "001-002", "京A<1>", "500.00", "现金", "200.00", "货款:300.00");
             }
         }
 
@@ -254,8 +257,9 @@ namespace NordeTec.Tests
             Assert.Equal(850, summary.HsMoney);
             Assert.Equal(250, summary.QkMoney);
             PrintConfig.Set("print_wide_size", "");
-            string text = XDocument.Parse(PrintUtils.MakeSupplierDz(PrintUtilsSupplierDz.MakeSqzd(documents, supplier, summary), 0, out _)).Root.Value;
-            ContainsAll(text, "鲜果行(货主账单)", "单数:3", "应结货款:250.00");
+            string xaml = PrintUtils.MakeSupplierDz(PrintUtilsSupplierDz.MakeSqzd(documents, supplier, summary), 0, out _);
+            ContainsAll(XDocument.Parse(xaml).Root.Value, "鲜果行(货主账单)", "单数:3", "应结货款:250.00");
+            Assert.Contains("<Run FontSize='25'>250.00</Run>", xaml);
         }
 
         [Fact]
