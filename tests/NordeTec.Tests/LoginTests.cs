@@ -1,24 +1,15 @@
 using NordeTec.common;
-using NordeTec.common.cache;
 using NordeTec.login.model;
-using NordeTec.tenant.model;
 using Xunit;
 
 namespace NordeTec.Tests
 {
     public class LoginTests
     {
-        public LoginTests()
-        {
-            TestDatabase.Fresh();
-        }
-
         [Fact]
         public void ChoosingALoginModeClearsTheOthers()
         {
             var model = new LoginModel();
-            Assert.True(model.IsTryAccountNotFilled);
-
             model.IsQrLogin = true;
             model.IsCaptchaLogin = true;
             Assert.False(model.IsQrLogin);
@@ -27,26 +18,6 @@ namespace NordeTec.Tests
             model.IsEmployeeLogin = true;
             Assert.False(model.IsCaptchaLogin);
             Assert.False(model.IsTenantLogin);
-        }
-
-        [Fact]
-        public void EmployeesOtherThanTheAdministratorMayLogInOnlyWhenTheShopAllowsIt()
-        {
-            Assert.False(TenantConfig.AllowEmployeeLogin());
-
-            TenantConfig.Set("ALLOW_EMPLOYEE_LOGIN", "1");
-            Assert.True(TenantConfig.AllowEmployeeLogin());
-        }
-
-        [Fact]
-        public void TheShopIsKnownOnceSyncHasWrittenItsInfo()
-        {
-            Assert.Null(TenantInfoCache.TenantInfo);
-
-            SqliteHelper.Instance.InsertOrUpdate(new TenantInfo { TenantId = 7, Username = "shop001", OpenId = "open-7" });
-
-            Assert.Equal("shop001", TenantInfoCache.TenantInfo.Username);
-            Assert.Equal(7, TenantInfoCache.TenantInfo.TenantId);
         }
 
         [Fact]

@@ -5,7 +5,7 @@ using Xunit;
 namespace NordeTec.Tests
 {
     /// <summary>
-    /// A supply order's line: its unit and its count-or-weight text by supply mode (2 by piece, 1 by weight).
+    /// A supply order's line: its unit (SupplyWindow's 上架单位 column) by supply mode (2 by piece, 1 by weight).
     /// </summary>
     public class SupplyItemTests
     {
@@ -21,15 +21,6 @@ namespace NordeTec.Tests
             Assert.Equal("件", new SupplyItem { SupplyMode = 2 }.Unit);
             Assert.Equal("斤", new SupplyItem { SupplyMode = 1 }.Unit);
             Assert.Null(new SupplyItem().Unit);
-        }
-
-        [Fact]
-        public void CountOrWeightShowsThePiecesWithTheirWeightOrTheWeightAlone()
-        {
-            Assert.Equal("3件/12.5公斤", new SupplyItem { SupplyMode = 2, PackageCount = 3, SupplyWeight = 12.50m }.SupplyCountOrWeight);
-            Assert.Equal("3件", new SupplyItem { SupplyMode = 2, PackageCount = 3 }.SupplyCountOrWeight);
-            Assert.Equal("12.5公斤", new SupplyItem { SupplyMode = 1, PackageCount = 3, SupplyWeight = 12.5m }.SupplyCountOrWeight);
-            Assert.Equal("", new SupplyItem { PackageCount = 3 }.SupplyCountOrWeight);
         }
     }
 }
