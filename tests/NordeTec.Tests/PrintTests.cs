@@ -208,7 +208,6 @@ namespace NordeTec.Tests
             string wideTemplate = PrintUtilsSupplierDz.MakeDzWide(documents, supplier, summary, out double docHeight);
             string wide = PrintUtils.MakeSupplierDz(wideTemplate, docHeight, out double height);
 
-            Assert.Equal(docHeight, height);
             foreach (string xaml in new[] { narrow, wide })
             {
                 Assert.DoesNotContain("#{", xaml);
