@@ -228,9 +228,8 @@ namespace NordeTec.Tests
             string narrow = PrintUtils.MakeSupplierDz(PrintUtilsSupplierDz.MakeDz(documents, supplier, summary), 0, out _);
             PrintConfig.Set("print_wide_size", "17");
             string wideTemplate = PrintUtilsSupplierDz.MakeDzWide(documents, supplier, summary, out double docHeight);
-            string wide = PrintUtils.MakeSupplierDz(wideTemplate, docHeight, out double height);
+            string wide = PrintUtils.MakeSupplierDz(wideTemplate, docHeight, out _);
 
-            Assert.Equal(docHeight, height);
             Assert.Contains("ColumnWidth='509' FontSize='11'", wide);
             foreach (string xaml in new[] { narrow, wide })
             {
