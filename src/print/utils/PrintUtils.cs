@@ -422,8 +422,7 @@ namespace NordeTec.print.utils
             {
                 rows += NarrowRow(XmlText(item.ProductName), Number(item.InventoryBefore) + item.Unit, Number(item.InventoryAfter) + item.Unit, Money(item.InventoryMoney));
             }
-            string product = "<Table BorderBrush='#666' BorderThickness='0 1 0 0' Margin='0 5 0 0'>\n<Table.Columns><TableColumn Width='#{Cw1}'/><TableColumn Width='#{Cw2}'/><TableColumn Width='#{Cw3}'/><TableColumn Width='#{Cw4}'/></Table.Columns>\n<TableRowGroup>\n"
-                             + rows + "</TableRowGroup>\n</Table>\n";
+            string product = NarrowTable(rows);
             // 合计与宽幅的相同 (盘盈、盘亏的件数/重量和金额，盈亏金额)，小票上各占一行
             string summary = Paragraph(true, PrintTemplate.MakeInventoryContentWide("#{InventorySummary}", inventory, 0).Trim()
                 .Replace(" 盘亏:", "<LineBreak/>盘亏:").Replace(" 盈亏金额:", "<LineBreak/>盈亏金额:"));
@@ -550,6 +549,14 @@ namespace NordeTec.print.utils
                 if (printProduct.ProductWeight != "") quantity.Add(printProduct.ProductWeight + TenantConfig.GetProductWeightUnit());
                 rows += NarrowRow(printProduct.ProductName, string.Join("/", quantity), printProduct.UnitPrice, printProduct.TotalMoney);
             }
+            return NarrowTable(rows);
+        }
+
+        /// <summary>
+        /// 小票的四列表格，列宽 #{Cw1}~#{Cw4} 由 MakeFlowDocument 按纸宽填写
+        /// </summary>
+        private static string NarrowTable(string rows)
+        {
             return "<Table BorderBrush='#666' BorderThickness='0 1 0 0' Margin='0 5 0 0'>\n<Table.Columns><TableColumn Width='#{Cw1}'/><TableColumn Width='#{Cw2}'/><TableColumn Width='#{Cw3}'/><TableColumn Width='#{Cw4}'/></Table.Columns>\n<TableRowGroup>\n"
                    + rows + "</TableRowGroup>\n</Table>\n";
         }
