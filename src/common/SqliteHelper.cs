@@ -923,6 +923,7 @@ namespace NordeTec.common
                             try
                             {
                                 cmd.CommandText = model.Sql;
+                                cmd.Parameters.Clear();
                                 if (model.SqLiteParameters != null) cmd.Parameters.AddRange(model.SqLiteParameters);
                                 cmd.ExecuteNonQuery();
                                 num++;
