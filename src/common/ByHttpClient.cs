@@ -642,7 +642,9 @@ namespace NordeTec.common
             auth.Device = "P@" + SystemParam.Get("mac");
             // A login reply containing a token replaces the client token through Post's header
             // handling, before the request is replayed.
-            Result<TenantLoginRes> tlr = Post<TenantLoginRes>("/tenant/client/employee/login", auth, null, true);
+            // The login itself is posted without the session check, so a session-expired answer
+            // to it ends here instead of starting another re-login.
+            Result<TenantLoginRes> tlr = Post<TenantLoginRes>("/tenant/client/employee/login", auth, null, false);
             if ("1".Equals(tlr.Code))
             {
                 Task.Run(() =>

@@ -88,8 +88,8 @@ namespace NordeTec.common
 
                 // subscribe server result
                 _mqttClient.Connect("DXB_P_T" + tenantId + "_D" + deviceCode + "_V258_" + mac, username, password);
-                _mqttClient.Subscribe(new[] {mqttTopic}, new byte[] {MqttMsgBase.QOS_LEVEL_EXACTLY_ONCE});
                 _mqttClient.MqttMsgPublishReceived += MessageReceive;
+                _mqttClient.Subscribe(new[] {mqttTopic}, new byte[] {MqttMsgBase.QOS_LEVEL_EXACTLY_ONCE});
                 _mqttClient.ConnectionClosed += (object sender, EventArgs args) => { };
                 
             } catch (Exception e) {
@@ -508,6 +508,7 @@ namespace NordeTec.common
                                         case 1:
                                             isComing = true;
                                             SqliteHelper.Instance.Insert(noticeOrder);
+                                            noticeOrder.ProductList = noticeOrder.ProductList ?? new List<NoticeOrderDetail>();
                                             foreach (NoticeOrderDetail product in noticeOrder.ProductList) {
                                                 product.OrderId = noticeOrder.Id;
                                             }
@@ -526,10 +527,12 @@ namespace NordeTec.common
                                 //有新单进来提示
                                 if (isComing) {
                                     Task.Run(() => {
-                                        System.Media.SoundPlayer player = new System.Media.SoundPlayer {
-                                            Stream = Properties.Resources.coming
-                                        };
-                                        player.Play();
+                                        using (System.IO.Stream stream = Properties.Resources.coming)
+                                        using (System.Media.SoundPlayer player = new System.Media.SoundPlayer {
+                                            Stream = stream
+                                        }) {
+                                            player.PlaySync();
+                                        }
                                     });
                                 }
 

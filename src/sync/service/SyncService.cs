@@ -103,12 +103,12 @@ namespace NordeTec.sync.service
         /// </summary>
         public static byte DoSync(bool raiseClear = true)
         {
-            // Every path leaves through finally, which resets _onSync, so an exception cannot
-            // leave sync permanently blocked.
+            // A call rejected by the guard returns before try; every other path leaves through
+            // finally, which resets _onSync, so an exception cannot leave sync permanently blocked.
+            if (_onSync) return SyncSuccess;
+            _onSync = true;
             try
             {
-                if (_onSync) return SyncSuccess;
-                _onSync = true;
                 bool withRaiseComplete = false;
                 // 读取 last_sync_time 系统参数
                 string lastSyncTime = SystemParam.Get("last_sync_time");
@@ -126,7 +126,6 @@ namespace NordeTec.sync.service
                 }
 
                 Dictionary<string, object> dataMap = result.Data;
-                _onSync = false;
                 // An empty payload counts as success. last_sync_time is not advanced in this case.
                 if(dataMap.Count == 0)
                 {
@@ -398,9 +397,10 @@ namespace NordeTec.sync.service
                         case "noticeorder":                         // 更新 NoticeOrder
                             List<NoticeOrder> noticeOrderList = JsonConvert.DeserializeObject<List<NoticeOrder>>(enty.Value.ToString());
                             List<NoticeOrderDetail> noticeOrderDetailList = new List<NoticeOrderDetail>();
-                            // The list and each order's ProductList are used without null checks.
+                            // An order sent without a product list is saved with no detail rows.
                             foreach(NoticeOrder noticeOrder in noticeOrderList) 
                             {
+                                noticeOrder.ProductList = noticeOrder.ProductList ?? new List<NoticeOrderDetail>();
                                 foreach (NoticeOrderDetail noticeOrderDetail in noticeOrder.ProductList)
                                 {
                                     // Each detail takes its parent order's Id before saving,
@@ -470,7 +470,6 @@ namespace NordeTec.sync.service
         /// </summary>
         public static void DownloadOneFileByUrlWithWebClient(string fileName, string url, string localPath)
         {
-            WebClient client = new WebClient();
             localPath = AppDomain.CurrentDomain.BaseDirectory + "/" + localPath;
             string filePath = localPath + fileName;
             if (File.Exists(filePath))
@@ -487,7 +486,10 @@ namespace NordeTec.sync.service
             {
                 // Download failures are logged and swallowed, so one bad image does not abort the
                 // sync. A later sync retries while the file is still absent.
-                client.DownloadFile(url, filePath);
+                using (WebClient client = new WebClient())
+                {
+                    client.DownloadFile(url, filePath);
+                }
             }
             catch (Exception e)
             {
