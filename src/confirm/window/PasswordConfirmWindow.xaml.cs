@@ -84,21 +84,20 @@ namespace NordeTec.confirm.window
         }
         private async void ValTenantBePassword(string employeeId, string password)
         {
+            if (_onLoading)
+            {
+                return;
+
+            }
+            _onLoading = true;
             try
             {
-                if (_onLoading)
-                {
-                    return;
-
-                }
-                _onLoading = true;
                 LoadingWindow.Current.Show(this);
                 Result<Employee> result = await Task.Run(() => ByHttpClient.Get<Employee>("/tenant/employees/current"));
                 LoadingWindow.Current.Hide();
-                if (result.Code == "1" && result.Data != null)
+                if (result.Code == "1" && result.Data != null && !string.IsNullOrEmpty(result.Data.Password))
                 {
                     Employee employee = result.Data;
-                    if (string.IsNullOrEmpty(employee.Password)) { return; }
                     if (employee.EmployeeCode == "0000") { SystemParam.Set("password", employee.Password); }
                     SqliteHelper.Instance.Update(new Employee() { Id = employee.Id, Password = employee.Password });
                     if (employee.Password == password)
