@@ -133,6 +133,7 @@ namespace NordeTec.app
                     {
                         log.Error(e.Message);
                         log.Error(e.StackTrace);
+                        rk.Close();
                         return false;
                     }
                 }
@@ -149,6 +150,7 @@ namespace NordeTec.app
                     {
                         log.Error(e.Message);
                         log.Error(e.StackTrace);
+                        rk.Close();
                         return false;
                     }
                 }

@@ -108,7 +108,7 @@ namespace NordeTec.common
             if (_pageIndex <= 0) {
                 _pageIndex = 0;
             } else if (_pageIndex + 1 >= TotalPage) {
-                _pageIndex = TotalPage - 1;
+                _pageIndex = TotalPage > 0 ? TotalPage - 1 : 0;
             }
 
             HasPreviousPage = true;

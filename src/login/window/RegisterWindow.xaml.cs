@@ -448,6 +448,11 @@ namespace NordeTec.login.window
                     _registerModel.PasswordTip = "不能少于6个字符";
                     _registerModel.PasswordBrush = Brushes.Red;
                 }
+                else if (password.Length > 20 || !InputCheck.NatureNumberAndLetterCheck(password))
+                {
+                    _registerModel.PasswordTip = "6-20个字符，使用字母数字组成";
+                    _registerModel.PasswordBrush = Brushes.Red;
+                }
                 else
                 {
                     _registerModel.PasswordTip = "OK";
