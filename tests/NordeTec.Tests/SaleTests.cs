@@ -75,6 +75,18 @@ namespace NordeTec.Tests
         }
 
         [Fact]
+        public void ATypedWriteOffIsClearedFromTheAmountDueWhenThePriceChanges()
+        {
+            var model = new SaleProductWindowModel(new CartProduct(Weighed(), false), Config(true));
+            model.ProductWeightAsString = "4";
+            model.YhMoneyAsString = "1";
+            Assert.Equal("25.00", model.TotalMoneyAfterYhAsString);
+
+            model.ProductPriceAsString = "7";
+            Assert.Equal((0m, "28.00", "28.00"), (model.YhMoney, model.TotalMoneyAsString, model.TotalMoneyAfterYhAsString));
+        }
+
+        [Fact]
         public void ThePriceIsCappedAtTheCataloguePriceUnlessFreePriceIsAllowedOrThereIsNone()
         {
             var capped = new SaleProductWindowModel(new CartProduct(Weighed(), false), Config(false));

@@ -295,12 +295,12 @@ namespace NordeTec.sale.model
             }
             else
             {
-                // Any unknown mode, including null or empty, clears the cut entirely; the
-                // after-cut total is not recomputed here, so callers rely on ResetTotalMoney
-                // having already set it.
+                // Any unknown mode, including null or empty, clears the cut entirely, so the
+                // after-cut total is the whole total again.
                 MlMode = "";
                 _yhMoneyAsString = "";
                 YhMoney = 0;
+                TotalMoneyAfterYhAsString = MathCalculateUtil.RoundAsStringWithDecimalExactly(TotalMoney - YhMoney, 2);
             }
             // Setting the backing field directly skips the setter, which would clear MlMode;
             // raising the change here is the only way the view sees the new cut.
