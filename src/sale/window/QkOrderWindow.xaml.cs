@@ -87,12 +87,11 @@ namespace NordeTec.sale.window {
 
         private async void DoZf(string desc) {
             var hasZf = false;
+            if (this._isOnZf) {
+                return;
+            }
+            this._isOnZf = true;
             try {
-                if (this._isOnZf) {
-                    return;
-                }
-                this._isOnZf = true;
-
                 var postSupply = new model.PostSale {
                     Id = this._sale.Id
                 };

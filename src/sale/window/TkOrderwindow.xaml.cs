@@ -102,12 +102,12 @@ namespace NordeTec.sale.window
         private async void DoZf(string desc)
         {
             bool isSuccess = false;
+            // Blocks a second void request while one is still running; the flag is cleared in
+            // finally, which the blocked call does not reach.
+            if(_isOnZf) return;
+            _isOnZf = true;
             try
             {
-                // Blocks a second void request while one is still running; the flag is cleared in
-                // finally.
-                if(_isOnZf) return;
-                _isOnZf = true;
                 PostSale postSale = new PostSale();
                 postSale.Id = this._sale.Id;
                 postSale.Description = desc.GetNullIfNullOrWhiteSpaceAndTrim();

@@ -61,12 +61,12 @@ namespace NordeTec.sale.window
 
         private async void RetrieveRechargeOrders()
         {
+            // Overlapping calls, such as a sync-error reload during a load, are dropped rather
+            // than queued.
+            if (_loading) return;
+            _loading = true;
             try
             {
-                // Overlapping calls, such as a sync-error reload during a load, are dropped rather
-                // than queued.
-                if (_loading) return;
-                _loading = true;
                 // The list and its selection are cleared first, so a failed or empty response
                 // leaves both empty and a void cannot go out with a stale count.
                 _observedSaleList.Clear();
@@ -198,10 +198,10 @@ namespace NordeTec.sale.window
         private async void DoZf(string desc)
         {
             var succeeded = false;
+            if (_isOnJsOrder) return;
+            _isOnJsOrder = true;
             try
             {
-                if (_isOnJsOrder) return;
-                _isOnJsOrder = true;
                 var postSale = new PostSale
                 {
                     SaleList = new List<PostSale>(),
