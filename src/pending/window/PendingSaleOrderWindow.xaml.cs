@@ -239,6 +239,11 @@ namespace NordeTec.pending.window
                 return;
             }
             var pendingSale = (PendingSale)SaleOrderListBox.SelectedItem;
+            // Ctrl+clicking the selected row unselects it, so no order may be selected here.
+            if (pendingSale == null)
+            {
+                return;
+            }
             var pendingSaleId = pendingSale.Id;
 
             // Clicking the already selected order does nothing, which avoids rebuilding its line

@@ -259,8 +259,8 @@ namespace NordeTec.sale.page
                 {
                     LoadingWindow.Current.Show(this._ownerWindow);
                     // The server must approve the edit before the edit panel opens. If the request
-                    // throws, the exception is dropped and editing continues. The loading window
-                    // is still hidden in finally.
+                    // throws, the edit does not open and the outer catch logs the error. The
+                    // loading window is still hidden in finally.
                     Result<Dictionary<string, object>> checkResult = await Task.Run(() => ByHttpClient.Get<Dictionary<string, object>>($"/tenant/docs/{this._selectedObservedSale.DocumentType}/{this._selectedObservedSale.Id}/check/9"));
                     LoadingWindow.Current.Hide();
                     if (checkResult.Code != "1")
@@ -271,6 +271,7 @@ namespace NordeTec.sale.page
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
                 finally
                 {

@@ -333,6 +333,7 @@ namespace NordeTec.sale.window
 
         private void Confirm_OnKeyDown(object sender, KeyEventArgs e)
         {
+            if (e.Key != Key.Enter) return;
             Confirm_OnClick(null, null);
         }
 
