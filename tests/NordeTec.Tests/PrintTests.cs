@@ -239,6 +239,20 @@ namespace NordeTec.Tests
         }
 
         [Fact]
+        public void WideStatementsListAVoidedBatch()
+        {
+            var supplier = new Supplier { SupplierName = "李四" };
+            var documents = new List<SupplyBalance> { new SupplyBalance { DocumentType = "DXHSFJ", SupplyBatchCode = "001-003", CarNo = "京B", CreatedTime = Recorded, SaleMoney = 300, HsMoney = 300 } };
+            DzSummaryInfo summary = DzSummaryInfo.Of(documents);
+            PrintConfig.Set("print_wide_size", "17");
+            foreach (string xaml in new[] { PrintUtilsSupplierDz.MakeDzWide(documents, supplier, summary, out _), PrintUtilsSupplierDz.MakeCkzdWide(documents, supplier, summary, out _),
+                         PrintUtilsSupplierDz.MakeSqzdWide(documents, summary, supplier, out _), PrintUtilsSupplierDz.MakeJshsWide(documents, summary, new SupplyBalance { BalanceCode = "JS-001" }, out _) })
+            {
+                ContainsAll(XDocument.Parse(PrintUtils.MakeSupplierDz(xaml, 0, out _)).Root.Value, "批次作废单", "001-003", "300.00");
+            }
+        }
+
+        [Fact]
         public void SupplierBillTotalsWhatItsBatchesStillOwe()
         {
             var supplier = new Supplier { SupplierName = "李四" };

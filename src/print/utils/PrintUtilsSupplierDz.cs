@@ -707,10 +707,9 @@ namespace NordeTec.print.utils
             double rowHeight = 0;
             foreach (var supplyBalance in supplyBalanceList)
             {
-                // Wide layouts match the raw code DXHS only, unlike MakeProductList, which also
-                // accepts DXHSFJ. Documents of any other type are skipped without a row or any
-                // height.
-                if (supplyBalance.DocumentType == "DXHS")
+                // Wide layouts, like MakeProductList, list both batch document codes, DXHS and
+                // DXHSFJ. Documents of any other type are skipped without a row or any height.
+                if (supplyBalance.DocumentType == "DXHS" || supplyBalance.DocumentType == "DXHSFJ")
                 {
                     content += MakeSupplyProductWide(supplyBalance, Dz, out rowHeight);
                     totalRowHeight += rowHeight;
@@ -816,10 +815,9 @@ namespace NordeTec.print.utils
             double rowHeight = 0;
             foreach (var supplyBalance in supplyBalanceList)
             {
-                // Only batch documents are listed in this report. The DocumentType code is
-                // compared as a raw string here, so DXHSFJ, which the narrow layout includes, is
-                // not printed.
-                if (supplyBalance.DocumentType == "DXHS")
+                // Only batch documents (DXHS and DXHSFJ, as in the narrow layout) are listed in
+                // this report.
+                if (supplyBalance.DocumentType == "DXHS" || supplyBalance.DocumentType == "DXHSFJ")
                 {
                     content += MakeSupplyProductWide(supplyBalance, string.Empty, out rowHeight);
                     totalRowHeight += rowHeight;
@@ -930,7 +928,7 @@ namespace NordeTec.print.utils
             double rowHeight = 0;
             foreach (var supplyBalance in supplyBalanceList)
             {
-                if (supplyBalance.DocumentType == "DXHS")
+                if (supplyBalance.DocumentType == "DXHS" || supplyBalance.DocumentType == "DXHSFJ")
                 {
                     content += MakeSupplyProductWide(supplyBalance, Ckzd, out rowHeight);
                     totalRowHeight += rowHeight;
@@ -1040,7 +1038,7 @@ namespace NordeTec.print.utils
             double rowHeight = 0;
             foreach (var supplyBalance in supplyBalanceList)
             {
-                if (supplyBalance.DocumentType == "DXHS")
+                if (supplyBalance.DocumentType == "DXHS" || supplyBalance.DocumentType == "DXHSFJ")
                 {
                     content += MakeSupplyProductWide(supplyBalance, Sqzd, out rowHeight);
                     totalRowHeight += rowHeight;
