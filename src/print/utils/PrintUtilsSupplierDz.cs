@@ -1156,7 +1156,7 @@ namespace NordeTec.print.utils
                 advance++;
             }
 
-            int num = 0;
+            int num = 1;
             if (supplyBalance.ProductList != null && supplyBalance.ProductList.Count > 0)
             {
                 num = supplyBalance.ProductList.Count + 1;
@@ -1220,8 +1220,7 @@ namespace NordeTec.print.utils
             // Estimated height of this batch block: one full row per product plus one for the
             // batch row (num), and one wrap allowance for the row itself plus one per long car
             // number or product name. Example: 3 products, no long names gives 4 * 24.11 + 1 *
-            // 17.1 = 113.54. With no products num stays 0, so only the wrap allowance is counted
-            // even though the batch row is printed.
+            // 17.1 = 113.54. With no products num stays 1, for the batch row alone.
             rowHeight = num * WideRowHeight + advance * WideRowWrapHeight;
             return product;
         }
