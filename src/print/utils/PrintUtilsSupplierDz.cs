@@ -707,10 +707,9 @@ namespace NordeTec.print.utils
             double rowHeight = 0;
             foreach (var supplyBalance in supplyBalanceList)
             {
-                // Wide layouts match the raw code DXHS only, unlike MakeProductList, which also
-                // accepts DXHSFJ. Documents of any other type are skipped without a row or any
-                // height.
-                if (supplyBalance.DocumentType == "DXHS")
+                // Wide layouts, like MakeProductList, list both batch document codes, DXHS and
+                // DXHSFJ. Documents of any other type are skipped without a row or any height.
+                if (supplyBalance.DocumentType == "DXHS" || supplyBalance.DocumentType == "DXHSFJ")
                 {
                     content += MakeSupplyProductWide(supplyBalance, Dz, out rowHeight);
                     totalRowHeight += rowHeight;
@@ -816,10 +815,9 @@ namespace NordeTec.print.utils
             double rowHeight = 0;
             foreach (var supplyBalance in supplyBalanceList)
             {
-                // Only batch documents are listed in this report. The DocumentType code is
-                // compared as a raw string here, so DXHSFJ, which the narrow layout includes, is
-                // not printed.
-                if (supplyBalance.DocumentType == "DXHS")
+                // Only batch documents (DXHS and DXHSFJ, as in the narrow layout) are listed in
+                // this report.
+                if (supplyBalance.DocumentType == "DXHS" || supplyBalance.DocumentType == "DXHSFJ")
                 {
                     content += MakeSupplyProductWide(supplyBalance, string.Empty, out rowHeight);
                     totalRowHeight += rowHeight;
@@ -930,7 +928,7 @@ namespace NordeTec.print.utils
             double rowHeight = 0;
             foreach (var supplyBalance in supplyBalanceList)
             {
-                if (supplyBalance.DocumentType == "DXHS")
+                if (supplyBalance.DocumentType == "DXHS" || supplyBalance.DocumentType == "DXHSFJ")
                 {
                     content += MakeSupplyProductWide(supplyBalance, Ckzd, out rowHeight);
                     totalRowHeight += rowHeight;
@@ -1040,7 +1038,7 @@ namespace NordeTec.print.utils
             double rowHeight = 0;
             foreach (var supplyBalance in supplyBalanceList)
             {
-                if (supplyBalance.DocumentType == "DXHS")
+                if (supplyBalance.DocumentType == "DXHS" || supplyBalance.DocumentType == "DXHSFJ")
                 {
                     content += MakeSupplyProductWide(supplyBalance, Sqzd, out rowHeight);
                     totalRowHeight += rowHeight;
@@ -1158,7 +1156,7 @@ namespace NordeTec.print.utils
                 advance++;
             }
 
-            int num = 0;
+            int num = 1;
             if (supplyBalance.ProductList != null && supplyBalance.ProductList.Count > 0)
             {
                 num = supplyBalance.ProductList.Count + 1;
@@ -1222,8 +1220,7 @@ namespace NordeTec.print.utils
             // Estimated height of this batch block: one full row per product plus one for the
             // batch row (num), and one wrap allowance for the row itself plus one per long car
             // number or product name. Example: 3 products, no long names gives 4 * 24.11 + 1 *
-            // 17.1 = 113.54. With no products num stays 0, so only the wrap allowance is counted
-            // even though the batch row is printed.
+            // 17.1 = 113.54. With no products num stays 1, for the batch row alone.
             rowHeight = num * WideRowHeight + advance * WideRowWrapHeight;
             return product;
         }
