@@ -212,9 +212,9 @@ namespace NordeTec.supply.window
 
         private void ProductListBox_OnMouseUp(object sender, MouseButtonEventArgs e)
         {
-            // Toggles the item under the mouse. A release over an empty area leaves SelectedItem
-            // null and does nothing.
-            var item = (WrapperProductTemplate)ProductListBox.SelectedItem;
+            // Toggles the item of the row the mouse is released over (the handler is set on each
+            // row), not the list's SelectedItem, which can still be an earlier row.
+            var item = (WrapperProductTemplate)((ListViewItem)sender).DataContext;
             if (item == null) return;
             if(!IsSupplyModeValid(item.SupplyMode))
             {

@@ -192,8 +192,9 @@ namespace NordeTec.supply.window
         private void ProductListBox_OnMouseUp(object sender, MouseButtonEventArgs e)
         {
             // A click on the row (off its checkbox, which handles its own click) is the toggle.
-            // It acts on SelectedItem rather than on the clicked container.
-            var wrapperProductTemplate = (WrapperProductTemplate)ProductListBox.SelectedItem;
+            // It acts on the row the mouse is released over (the handler is set on each row), not
+            // on SelectedItem, which can still be an earlier row.
+            var wrapperProductTemplate = (WrapperProductTemplate)((ListViewItem)sender).DataContext;
             if (wrapperProductTemplate == null) return;
 
             // The shelving mode is checked on untick as well as tick, so a row with an invalid
