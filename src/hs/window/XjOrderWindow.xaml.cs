@@ -105,11 +105,11 @@ namespace NordeTec.hs.window
         private async void DoZf(string desc)
         {
             var isSuccess = false;
+            // A repeated void request while one is running returns here.
+            if (_isOnZf) return;
+            _isOnZf = true;
             try
             {
-                // A repeated void request while one is running returns here.
-                if (_isOnZf) return;
-                _isOnZf = true;
                 var postSupplyBalance = new PostSupplyBalance
                 {
                     Id = _xjOrderModel.SupplyBalance.Id,

@@ -89,12 +89,11 @@ namespace NordeTec.product.window
 
         private async void ShowAllProduct()
         {
+            if (_isOnShowProduct) return;
+
+            _isOnShowProduct = true;
             try
             {
-                if (_isOnShowProduct) return;
-
-                _isOnShowProduct = true;
-
                 if (_observedProductList == null || _observedProductList.Count <= 0)
                     return;
                 List<PostProduct> postProduct = new List<PostProduct>(_observedProductList.Count);
@@ -200,12 +199,11 @@ namespace NordeTec.product.window
 
         private async void DoShowProduct(Product product)
         {
+            if (_isOnShowProduct) return;
+
+            _isOnShowProduct = true;
             try
             {
-                if (_isOnShowProduct) return;
-
-                _isOnShowProduct = true;
-
                 if (product == null) return;
 
                 var postProduct = new List<PostProduct>

@@ -105,16 +105,15 @@ namespace NordeTec.supply.window
         private async void DoZf(string desc)
         {
             bool reload = false;
+            // A second submit that arrives while the flag is set returns at once, before the
+            // try; the finally block clears the flag once the first submit ends.
+            if (_isOnZf)
+            {
+                return;
+            }
+            _isOnZf = true;
             try
             {
-                // A second submit that arrives while the flag is set returns at once; the finally
-                // block clears it.
-                if (_isOnZf)
-                {
-                    return;
-                }
-                _isOnZf = true;
-
                 var postSupplyBalance = new PostSupplyBalance
                 {
                     Id = _supplyBalance.Id, Description = StringUtils.GetNullIfNullOrWhiteSpaceAndTrim(desc)

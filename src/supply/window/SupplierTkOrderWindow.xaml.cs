@@ -72,9 +72,9 @@ namespace NordeTec.supply.window {
         }
         private async void DoZf(string desc) {
             var b = false;
+            if (_isOnZf) return;
+            _isOnZf = true;
             try {
-                if (_isOnZf) return;
-                _isOnZf = true;
                 var postSupplyBalance = new PostSupplyBalance {
                     Id = _supplyBalance.Id, 
                     Description = StringUtils.GetNullIfNullOrWhiteSpaceAndTrim(desc)

@@ -65,15 +65,13 @@ namespace NordeTec.supply.window
 
         private async void RetrieveRechargeOrders()
         {
+            //锁住请求
+            // A load that starts while another is pending returns at once, before the try, so
+            // the pending load keeps its flag and loading window.
+            if (_loading) return;
+            _loading = true;
             try
             {
-                //锁住请求
-                if (_loading) return;
-                // A load that starts while another is pending returns at once. The finally block
-                // still resets the flag and hides the loading window.
-                _loading = true;
-
-
                 //清空原数据 (选中数和全选一并清空)
                 _observedJsList.Clear();
                 _bySalePage.SelectedCount = 0;
@@ -210,13 +208,12 @@ namespace NordeTec.supply.window
         private async void DoZf(string desc)
         {
             var isOpSuccess = false;
+            //锁住请求
+            if (_isOnJsOrder) return;
+            // Blocks a second void request while one is still pending.
+            _isOnJsOrder = true;
             try
             {
-                //锁住请求
-                if (_isOnJsOrder) return;
-                // Blocks a second void request while one is still pending.
-                _isOnJsOrder = true;
-
                 var postSupplyBalance = new PostSupplyBalance
                 {
                     SupplyBalanceList = new List<PostSupplyBalance>()

@@ -83,10 +83,10 @@ namespace NordeTec.sz.window {
 
         private async void DoZf(string desc) {
             var clearDown = false;
+            // A void already in progress makes this call return.
+            if (_isOnZf) return;
+            _isOnZf = true;
             try {
-                // A void already in progress makes this call return.
-                if (_isOnZf) return;
-                _isOnZf = true;
                 var postSupplierSz = new PostSupplierSz {
                     Id = _supplierSz.Id,
                     Description = StringUtils.GetNullIfNullOrWhiteSpaceAndTrim(desc)
