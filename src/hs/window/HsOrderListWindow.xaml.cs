@@ -90,7 +90,7 @@ namespace NordeTec.hs.window
                           "&et=" + DateTimeUtils.GetDateEndTimestamp(endTime);
 
                 if (!String.IsNullOrWhiteSpace(keyword))
-                    url += "&kw=" + keyword.Trim();
+                    url += "&kw=" + Uri.EscapeDataString(keyword.Trim());
                 result = await Task.Run(() =>
                 {
                     // The headers ask for totals along with the rows. Those totals arrive in
@@ -339,7 +339,7 @@ namespace NordeTec.hs.window
                           "&pt=" + pt;
 
                 if (!String.IsNullOrWhiteSpace(_keyword))
-                    url += "&kw=" + _keyword.Trim();
+                    url += "&kw=" + Uri.EscapeDataString(_keyword.Trim());
 
                 Result<List<SupplyBalance>> result = await Task.Run(() =>
                 {

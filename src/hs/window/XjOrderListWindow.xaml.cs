@@ -84,7 +84,7 @@ namespace NordeTec.hs.window {
                     url += "&batchState=" + 3;
                 }
                 if (!string.IsNullOrWhiteSpace(_headerModel.Keyword)) {
-                    url += "&kw=" + _headerModel.Keyword.Trim();
+                    url += "&kw=" + Uri.EscapeDataString(_headerModel.Keyword.Trim());
                 }
                 var header = new Dictionary<string, string> {
                     { "Bellanix-Request-Items", "product" },
@@ -338,7 +338,7 @@ namespace NordeTec.hs.window {
                           "&et=" + DateTimeUtils.GetDateEndTimestamp(_endTime) + "&pt=" + pt;
                 if ((int)XjTypeComboBox.SelectedValue != XjTypeEnum.AllOrderType) url += "&batchState=" + XjTypeComboBox.SelectedValue;
                 if (!string.IsNullOrWhiteSpace(_headerModel.Keyword)) {
-                    url += "&kw=" + _headerModel.Keyword.Trim();
+                    url += "&kw=" + Uri.EscapeDataString(_headerModel.Keyword.Trim());
                 }
                 var result = await Task.Run(() => ByHttpClient.Get<List<SupplyBalance>>(url));
                 if (result.Code == "1") {
